@@ -1,0 +1,71 @@
+using DoozyUI;
+using UnityEngine;
+
+namespace CannonRun
+{
+	/// <summary>
+	/// Shows one hint by TutorialPartsPlayed: 1 general, 4 turn, 5 star. Any other count closes the
+	/// popup.
+	/// </summary>
+	public class TutorialNotification : MonoBehaviour
+	{
+		public GameObject TurnContent;
+		public GameObject StarContent;
+		public GameObject GeneralContent;
+
+		public void OnClose()
+		{
+			UnpauseGame();
+			
+			Game.Instance.HideAllNotifications();
+		}
+
+		void Awake()
+		{
+			LevelPart levelPart = Game.Instance.EndlessLevel.CurrentLevelPart;
+
+			if (levelPart == null || !levelPart.IsTutorial)
+			{
+				OnClose();
+				return;
+			}
+
+			bool isTurnParts = Game.Instance.Player.PersistentData.TutorialPartsPlayed == 4;
+			bool isStarParts = Game.Instance.Player.PersistentData.TutorialPartsPlayed == 5;
+			bool isGeneralParts = Game.Instance.Player.PersistentData.TutorialPartsPlayed == 1;
+
+
+			if (!isTurnParts && !isStarParts && !isGeneralParts)
+			{
+				OnClose();
+				return;
+			}
+
+			// Any case other than turn logs the Stars label.
+			GoogleAnalyticsV4.instance.LogEvent("GameEvent", isTurnParts? "TutorialNotification_TurnCannon": "TutorialNotification_Stars", string.Empty, 1);
+
+			PauseGame();
+
+			TurnContent.SetActive(isTurnParts);
+			StarContent.SetActive(isStarParts);
+			GeneralContent.SetActive(isGeneralParts);
+		}
+
+		void UnpauseGame()
+		{
+			// Toggles only when the state differs, so repeated calls are harmless.
+			if (UIManager.gamePaused)
+			{
+				UIManager.TogglePause();
+			}
+		}
+
+		void PauseGame()
+		{
+			if (!UIManager.gamePaused)
+			{
+				UIManager.TogglePause();
+			}
+		}
+	}
+}
