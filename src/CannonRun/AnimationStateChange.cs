@@ -13,7 +13,7 @@ namespace CannonRun
         /// Fires the pending callback at most once, then clears it until SetOnComplete is called
         /// again.
         /// </summary>
-        void OnStateExit()
+        public override void OnStateExit(Animator _animator, AnimatorStateInfo _stateInfo, int _layerIndex)
         {
             if (m_onComplete != null)
             {

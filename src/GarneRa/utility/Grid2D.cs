@@ -55,7 +55,7 @@ namespace GarneRa.utility
 
                     if (GridXy[ofs].free)
                     {
-                        FreeGrid.Add(GridXy[ofs]);
+                        _gridPoolXy.Add(GridXy[ofs]);
                     }
                 }
             }

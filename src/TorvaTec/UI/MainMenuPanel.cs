@@ -128,7 +128,7 @@ namespace TorvaTec.UI
 		{
 			if(_success)
 			{
-				Game.Instance.GameFsm.SetState(GameFsm.gameState.GameService);
+				Game.Instance.GameFsm.SetState(Game.STATE_LOAD);
 			}
 			
 			WaitPanel.gameObject.SetActive(false);
@@ -187,15 +187,15 @@ namespace TorvaTec.UI
 		{
 			if(m_bpmTweenerBeat != null) m_bpmTweenerBeat.Kill();
 
-			// Stops the loop once the game leaves the UI state.
-			if(Game.Instance.GameFsm.GetState() == GameFsm.gameState.UI) TriggerBeatPulse();
+			// Stops the loop once the game leaves the main menu state.
+			if(Game.Instance.GameFsm.GetState() == Game.STATE_MAIN_MENU) TriggerBeatPulse();
 		}
 
 		void Update()
 		{
 			// Also kills a pending pulse as soon as the state changes, without waiting for its
 			// completion.
-			if(Game.Instance.GameFsm.GetState() != GameFsm.gameState.UI && m_bpmTweenerBeat != null) m_bpmTweenerBeat.Kill();
+			if(Game.Instance.GameFsm.GetState() != Game.STATE_MAIN_MENU && m_bpmTweenerBeat != null) m_bpmTweenerBeat.Kill();
 		}
 	}
 }

@@ -1,0 +1,194 @@
+// Stand-in for the Supersonic ad SDK's agent (Supersonic.Agent): an ad network that always has ads.
+// Calls are recorded ("ads"); their events follow a few frames later, stepped by a hidden updater.
+// Failure events come only when the host asks for them with FailNext.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Supersonic
+{
+    public static class Agent
+    {
+        // Frames between a call and its first event, and between the events of one ad.
+        private const int EVENT_FRAMES = 3;
+        private const int FORCED_ERROR_CODE = 520;
+
+        private static readonly List<KeyValuePair<int, Action>> s_pending = new List<KeyValuePair<int, Action>>();
+        private static readonly HashSet<string> s_failNext = new HashSet<string>();
+        private static SupersonicUpdater s_updater;
+        private static bool s_rewardedVideoInitialised;
+        private static bool s_interstitialReady;
+
+        static Agent()
+        {
+            Host.Resetting += OnResetting;
+        }
+
+        /// <summary>
+        /// Host hook, not SDK API: the next call of that name ("initInterstitial", "initRewardedVideo",
+        /// "loadInterstitial", "showInterstitial", "showRewardedVideo") raises its failure event.
+        /// </summary>
+        public static void FailNext(string _call)
+        {
+            s_failNext.Add(_call);
+        }
+
+        public static void start()
+        {
+            Host.Record("ads", "start");
+        }
+
+        public static void shouldTrackNetworkState(bool _track)
+        {
+            Host.Record("ads", "shouldTrackNetworkState " + _track);
+        }
+
+        public static void validateIntegration()
+        {
+            Host.Record("ads", "validateIntegration");
+        }
+
+        public static void onPause()
+        {
+            Host.Record("ads", "onPause");
+        }
+
+        public static void onResume()
+        {
+            Host.Record("ads", "onResume");
+        }
+
+        public static void initRewardedVideo(string _appKey, string _userId)
+        {
+            Host.Record("ads", "initRewardedVideo " + _appKey + " " + _userId);
+            if (TakeFailure("initRewardedVideo"))
+            {
+                Later(EVENT_FRAMES, () => SupersonicEvents.RewardedVideoInitFail(ForcedError("initRewardedVideo")));
+                return;
+            }
+            Later(EVENT_FRAMES, () =>
+            {
+                s_rewardedVideoInitialised = true;
+                SupersonicEvents.RewardedVideoInitSuccess();
+            });
+        }
+
+        public static bool isRewardedVideoAvailable()
+        {
+            return s_rewardedVideoInitialised;
+        }
+
+        public static void showRewardedVideo()
+        {
+            Host.Record("ads", "showRewardedVideo");
+            if (TakeFailure("showRewardedVideo"))
+            {
+                Later(EVENT_FRAMES, () => SupersonicEvents.RewardedVideoShowFail(ForcedError("showRewardedVideo")));
+                return;
+            }
+            Later(EVENT_FRAMES, SupersonicEvents.RewardedVideoAdOpened);
+            Later(2 * EVENT_FRAMES, () => SupersonicEvents.RewardedVideoAdRewarded(
+                new SupersonicPlacement("DefaultRewardedVideo", "Virtual Item", 1)));
+            Later(3 * EVENT_FRAMES, SupersonicEvents.RewardedVideoAdClosed);
+        }
+
+        public static void initInterstitial(string _appKey, string _userId)
+        {
+            Host.Record("ads", "initInterstitial " + _appKey + " " + _userId);
+            if (TakeFailure("initInterstitial"))
+            {
+                Later(EVENT_FRAMES, () => SupersonicEvents.InterstitialInitFailed(ForcedError("initInterstitial")));
+                return;
+            }
+            Later(EVENT_FRAMES, SupersonicEvents.InterstitialInitSuccess);
+        }
+
+        public static void loadInterstitial()
+        {
+            Host.Record("ads", "loadInterstitial");
+            if (TakeFailure("loadInterstitial"))
+            {
+                Later(EVENT_FRAMES, () => SupersonicEvents.InterstitialLoadFailed(ForcedError("loadInterstitial")));
+                return;
+            }
+            Later(EVENT_FRAMES, () =>
+            {
+                s_interstitialReady = true;
+                SupersonicEvents.InterstitialReady();
+            });
+        }
+
+        public static bool isInterstitialReady()
+        {
+            return s_interstitialReady;
+        }
+
+        public static void showInterstitial()
+        {
+            Host.Record("ads", "showInterstitial");
+            if (TakeFailure("showInterstitial"))
+            {
+                Later(EVENT_FRAMES, () => SupersonicEvents.InterstitialShowFailed(ForcedError("showInterstitial")));
+                return;
+            }
+            // The loaded ad is used up; the next one needs another load.
+            s_interstitialReady = false;
+            Later(EVENT_FRAMES, SupersonicEvents.InterstitialShowSuccess);
+            Later(2 * EVENT_FRAMES, SupersonicEvents.InterstitialClose);
+        }
+
+        /// <summary>Runs the events that are due; called by the hidden updater each frame.</summary>
+        internal static void Step()
+        {
+            // Events raised now may queue more; those wait for their own frame.
+            foreach (KeyValuePair<int, Action> pending in s_pending.ToArray())
+            {
+                if (pending.Key <= Time.frameCount)
+                {
+                    s_pending.Remove(pending);
+                    pending.Value();
+                }
+            }
+        }
+
+        private static void Later(int _frames, Action _action)
+        {
+            // The updater lives in the world; a reset world no longer has it.
+            if (s_updater == null)
+            {
+                GameObject go = new GameObject("[Supersonic]");
+                go.hideFlags = HideFlags.HideInHierarchy;
+                s_updater = go.AddComponent<SupersonicUpdater>();
+            }
+            s_pending.Add(new KeyValuePair<int, Action>(Time.frameCount + _frames, _action));
+        }
+
+        private static bool TakeFailure(string _call)
+        {
+            return s_failNext.Remove(_call);
+        }
+
+        private static SupersonicError ForcedError(string _call)
+        {
+            return new SupersonicError(FORCED_ERROR_CODE, _call + " failed");
+        }
+
+        private static void OnResetting()
+        {
+            s_pending.Clear();
+            s_failNext.Clear();
+            s_updater = null;
+            s_rewardedVideoInitialised = false;
+            s_interstitialReady = false;
+        }
+    }
+
+    /// <summary>Hidden object that lets the agent raise its events in the engine's frame loop.</summary>
+    internal sealed class SupersonicUpdater : MonoBehaviour
+    {
+        private void Update()
+        {
+            Agent.Step();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the engine's Debug (UnityEngine): log lines to the console.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return Host.DebugBuild; } }
+
+        public static void Log(object _message) { Console.WriteLine(_message); }
+        public static void LogWarning(object _message) { Console.WriteLine("Warning: " + _message); }
+        public static void LogError(object _message) { Console.Error.WriteLine("Error: " + _message); }
+        public static void LogException(Exception _exception) { Console.Error.WriteLine("Exception: " + _exception); }
+    }
+}
