@@ -77,8 +77,7 @@ namespace Example
         private static Player BuildPlayer(Transform _ui)
         {
             var go = Obj("Player", null);
-            var body = Add<Rigidbody>(go);
-            body.mass = Levels.PLAYER_MASS;
+            Add<Rigidbody>(go);
             Add<SphereCollider>(go).radius = 0.5f;
             var player = Add<Player>(go);
             Add<PlayerControl>(go);

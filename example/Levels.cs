@@ -7,15 +7,13 @@ namespace Example
     /// <summary>
     /// The level prefabs: the visuals the game loads by Resources path, and the level parts the
     /// EndlessLevel stacks. Cannons sit 8 apart straight above each other, so a standard cannon's
-    /// straight shot (force 150 on the player's mass 0.2) reaches the next one; a part's top cannon
-    /// is 3.5 below the next part's first.
+    /// straight shot (force 750 for one physics step on the player's mass 1: 15 units a second)
+    /// reaches the next one; a part's top cannon is 3.5 below the next part's first.
     /// </summary>
     internal static class Levels
     {
-        public const float PLAYER_MASS = 0.2f;
-        public const float CANNON_FORCE = 150f;
-        public const float START_CANNON_FORCE = 320f;
-        public const float CANNON_STEP = 8f;
+        public const float CANNON_FORCE = 750f;
+        public const float START_CANNON_FORCE = 1600f;
 
         public static void RegisterVisuals()
         {
@@ -128,7 +126,7 @@ namespace Example
             var go = Obj("Cannon" + _parent.childCount, _parent, 0f, _y);
             var trigger = Add<SphereCollider>(go);
             trigger.isTrigger = true;
-            trigger.radius = 1f;
+            trigger.radius = 0.6f;
             var cannon = Add<Cannon>(go);
             cannon.Type = _type;
             cannon.Force = _force;

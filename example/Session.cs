@@ -6,6 +6,7 @@ using CannonRun;
 using DoozyUI;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 namespace Example
@@ -26,6 +27,11 @@ namespace Example
         {
             Directory.CreateDirectory(_dataPath);
             Host.Reset(_dataPath, _seed, _editor, _offline);
+            // The store's price list, as its console holds it.
+            StandInStore.SetPrice("hearts_pack_25", "0,99 €");
+            StandInStore.SetPrice("hearts_pack_60", "1,99 €");
+            StandInStore.SetPrice("hearts_pack_200", "4,99 €");
+            StandInStore.SetPrice("remove_ads", "2,99 €");
             GameScene.Build();
         }
 

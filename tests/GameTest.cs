@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using CannonRun;
+using Example;
+using Xunit;
+
+// The engine stand-in is one world per process, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CannonRun.Tests
+{
+    /// <summary>
+    /// Starts the game as the example host does, in a data folder of its own, and drives it with
+    /// the host's commands.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "cannonrun-test-" + Guid.NewGuid().ToString("N"));
+
+        protected Session Session { get; private set; }
+
+        protected Game Game { get { return Game.Instance; } }
+
+        protected Player Player { get { return Game.Instance.Player; } }
+
+        /// <summary>Loads the scene and runs it until the main menu shows.</summary>
+        protected Session Start(int _seed = 1, bool _editor = false, bool _offline = false)
+        {
+            Session = new Session(DataPath, _seed, _editor, _offline);
+            Session.Wait(3f);
+            return Session;
+        }
+
+        /// <summary>Runs the commands and returns the screen printed after them.</summary>
+        protected string Run(params string[] _commands)
+        {
+            foreach (string command in _commands)
+            {
+                string output = Session.Execute(command);
+                Assert.DoesNotContain("no visible button", output);
+                Assert.DoesNotContain("unknown command", output);
+            }
+            return Session.Screen();
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(DataPath))
+            {
+                Directory.Delete(DataPath, true);
+            }
+        }
+    }
+}
