@@ -99,7 +99,7 @@ namespace Example
             {
                 Part("Straight", 0, -1, p => { AddCannon(p, 0f); AddPickup(p, 4f); AddCannon(p, 8f); AddPickup(p, 12f); AddCannon(p, 16f); }),
                 Part("Auto", 0, -1, p => { AddCannon(p, 0f); AddCannon(p, 8f, Cannon.CannonType.AUTO); AddPickup(p, 12f); AddCannon(p, 16f); }),
-                Part("Rotating", 0, -1, p => { AddCannon(p, 0f); AddRotating(p, 8f); AddPickup(p, 12f); AddCannon(p, 16f); }),
+                Part("Rotating", 0, -1, p => { AddCannon(p, 0f); AddPickup(p, 4f); AddRotating(p, 8f); AddPickup(p, 12f); AddCannon(p, 16f); }),
                 Part("Rotator", 0, -1, p => { AddCannon(p, 0f); AddRotator(p, 8f); AddCannon(p, 16f); }),
                 Part("Enemy", 1, -1, p => { AddCannon(p, 0f); AddObstacle(p, 4f, Obstacle.ObstacleType.SLURPY, 3f); AddCannon(p, 8f); }),
                 Part("Moving", 2, -1, p => { AddCannon(p, 0f); AddMoving(p, 8f); AddObstacle(p, 12f, Obstacle.ObstacleType.SMALL, 3f); AddCannon(p, 16f); }),
@@ -126,7 +126,7 @@ namespace Example
             var go = Obj("Cannon" + _parent.childCount, _parent, 0f, _y);
             var trigger = Add<SphereCollider>(go);
             trigger.isTrigger = true;
-            trigger.radius = 0.6f;
+            trigger.radius = 0.8f;
             var cannon = Add<Cannon>(go);
             cannon.Type = _type;
             cannon.Force = _force;

@@ -43,6 +43,34 @@ namespace CannonRun.Tests
             return Session.Screen();
         }
 
+        /// <summary>Runs frames until the condition holds or the time is up; returns the condition.</summary>
+        protected bool WaitFor(Func<bool> _condition, float _seconds = 5f)
+        {
+            for (float time = 0f; !_condition(); time += Session.FRAME_TIME)
+            {
+                if (time >= _seconds)
+                {
+                    return false;
+                }
+                Session.Wait(Session.FRAME_TIME);
+            }
+            return true;
+        }
+
+        /// <summary>Presses Play and waits until the first shot has seated the player in the level.</summary>
+        protected void StartRun()
+        {
+            Run("click Play");
+            Assert.True(WaitFor(() => Player.InCannon && Player.CurrentCannon != Player.StartCannon));
+        }
+
+        /// <summary>Taps and waits until the player sits in a cannon again or crashes.</summary>
+        protected void Shoot()
+        {
+            Run("tap");
+            Assert.True(WaitFor(() => Player.InCannon || Player.Dying));
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(DataPath))
