@@ -37,8 +37,10 @@ namespace CannonRun.Tests
             foreach (string command in _commands)
             {
                 string output = Session.Execute(command);
-                Assert.DoesNotContain("no visible button", output);
-                Assert.DoesNotContain("unknown command", output);
+                if (output.Length > 0)
+                {
+                    Assert.Fail(command + ": " + output + Session.Screen());
+                }
             }
             return Session.Screen();
         }
