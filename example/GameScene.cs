@@ -84,9 +84,9 @@ namespace Example
 
             var visual = Obj("Visual", go.transform);
             player.Visual = Add<PlayerVisual>(visual);
-            player.Visual.PlayerAsset = Obj("Jelly", visual.transform);
+            player.Visual.PlayerAsset = Obj("PlayerAsset", visual.transform);
             Add<Animator>(player.Visual.PlayerAsset);
-            Add<MeshRenderer>(player.Visual.PlayerAsset).sharedMaterial = new Material { name = "Jelly" };
+            Add<MeshRenderer>(player.Visual.PlayerAsset).sharedMaterial = new Material { name = "Player" };
             player.Visual.DieFX = Particles("DieFX", visual.transform).gameObject;
             player.Visual.TrailRenderer = Add<TrailRenderer>(Obj("Trail", visual.transform));
             player.Visual.PaintSplat = Obj("PaintSplat", null);

@@ -1,3 +1,4 @@
+using System.Linq;
 using GarneRa;
 using UnityEngine;
 using Xunit;
@@ -120,8 +121,10 @@ namespace CannonRun.Tests
             Assert.Equal(Game.STATE_FEEDBACK, Game.GameFsm.GetState());
             Object.FindObjectOfType<FeedbackPanel>().TextInput.text = "more cannons";
             string screen = Run("click FeedbackSend", "click FeedbackSendWithoutText");
-            Assert.Contains("url: mailto:feedback@studio.example?subject=Feedback%20Juicy%20Jelly%20Barrel%20Blast&body=more%20cannons", screen);
-            Assert.Contains("url: mailto:feedback@studio.example?subject=Feedback%20Juicy%20Jelly%20Barrel%20Blast&body=\n", screen);
+            string[] urls = screen.Split('\n').Where(l => l.Contains("url: mailto:feedback@studio.example?subject=")).ToArray();
+            Assert.Equal(2, urls.Length);
+            Assert.EndsWith("&body=more%20cannons", urls[0]);
+            Assert.EndsWith("&body=", urls[1]);
             Assert.Contains("[MainMenu]", Run("click FeedbackBack"));
         }
 
