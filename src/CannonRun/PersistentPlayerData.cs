@@ -280,6 +280,7 @@ namespace CannonRun
 
             try
             {
+                _writer.Write(tempAchievementList, "Achievements");
                 _writer.Write(ValidateBelowZero((int)Hearts), "Hearts");
                 _writer.Write(ValidateBelowZero((int)HeartsCollected), "HeartsCollected");
 

@@ -288,6 +288,12 @@ namespace CannonRun
 
             var currentJuiceLevel = Game.Instance.Player.JuiceDataList[Game.Instance.Player.PersistentData.JuiceLevel];
 
+            // Advances the tier only while JuiceLevel is below the list count.
+            if (Game.Instance.Player.JuiceDataList.Count > Game.Instance.Player.PersistentData.JuiceLevel)
+            {
+                Game.Instance.Player.PersistentData.JuiceLevel++;
+            }
+
             if (currentJuiceLevel.ItemUnlock == "heart")
             {
                 Game.Instance.Player.PersistentData.Hearts++;
@@ -305,12 +311,6 @@ namespace CannonRun
             {
                 Game.Instance.Player.UpdatePickupsUnlocked();
                 GoogleAnalyticsV4.instance.LogEvent("GameEvent", "PickupUnlocked" + Game.Instance.Player.PickupsUnlocked, string.Empty , 1);
-            }
-
-            // Advances the tier only while JuiceLevel is below the list count.
-            if (Game.Instance.Player.JuiceDataList.Count > Game.Instance.Player.PersistentData.JuiceLevel)
-            {
-                Game.Instance.Player.PersistentData.JuiceLevel++;
             }
 
             if (!m_speedUpAll)

@@ -44,6 +44,7 @@ namespace GarneRa.FSM
             m_states = new Hashtable();
             m_currentState = STATE_UNDEFINED;
             m_lastState = STATE_UNDEFINED;
+            m_nextState = STATE_UNDEFINED;
             m_stateStack = new ArrayList(MaxStackSize);
 
             DebugLogStateSwitches = _logStateSwitches;
@@ -313,8 +314,7 @@ namespace GarneRa.FSM
                 }
             }
 
-            // Pushing happens after ON_ENTER. What gets pushed is the state just left, not the one
-            // entered.
+            // Pushing happens after ON_ENTER: the state entered is pushed.
             PushState();
         }
 
@@ -346,7 +346,7 @@ namespace GarneRa.FSM
                 m_stateStack.RemoveAt(15);
             }
 
-            m_stateStack.Insert(0, m_lastState);
+            m_stateStack.Insert(0, m_currentState);
         }
 
         /// <summary>
@@ -354,19 +354,19 @@ namespace GarneRa.FSM
         /// </summary>
         private void PopToLastState()
         {
-            // With an empty stack the call is logged and the state stays unchanged.
-            if (m_stateStack.Count <= 0)
-            {
-                Debug.Log("The state stack is empty. Cannot go back to any state");
-                return;
-            }
-
             // remove entry if state has been stacked!
             if (((FSMState)m_states[m_currentState]).Stack)
             {
                 // If the current state is stacked, entering it pushed an entry. That entry is
                 // discarded first, so the next one becomes the return target.
                 m_stateStack.RemoveAt(0);
+            }
+
+            // With an empty stack the call is logged and the state stays unchanged.
+            if (m_stateStack.Count <= 0)
+            {
+                Debug.Log("The state stack is empty. Cannot go back to any state");
+                return;
             }
 
             // get top most entry:

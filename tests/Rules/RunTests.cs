@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace CannonRun.Tests.Rules
+{
+    /// <summary>Respawn costs and the result screen's juice tiers, reached by play.</summary>
+    public class RunTests : PlayTest
+    {
+        [Fact]
+        public void RespawnCostGrowsWithEachRespawnThenStaysAtTheLastCost()
+        {
+            Start();
+            string screen = Crash();
+            Player.PersistentData.Hearts = 1000;
+            var costs = new List<int>();
+
+            for (int i = 0; i < 11; i++)
+            {
+                int cost = int.Parse(Regex.Match(screen, "HeartCost=\"(\\d+)\"").Groups[1].Value);
+                int hearts = Player.PersistentData.Hearts;
+                costs.Add(cost);
+                Run("click DieContinue", "wait 0.5");
+                Assert.Equal(hearts - cost, (int)Player.PersistentData.Hearts);
+                screen = Fall();
+            }
+
+            // 1, 2, 4, ... up to 16, then 16 for every further respawn.
+            int top = costs.IndexOf(16);
+            Assert.Equal(new[] { 1, 2, 4 }, costs.Take(3));
+            Assert.InRange(top, 3, costs.Count - 3);
+            for (int i = 1; i <= top; i++)
+            {
+                Assert.True(costs[i] > costs[i - 1], string.Join(",", costs));
+            }
+            Assert.All(costs.Skip(top), _cost => Assert.Equal(16, _cost));
+        }
+
+        // The stored juice is 2 short of the tier's end, so the run's juice completes the tier and
+        // the rest carries over into the next one.
+        [Theory]
+        [InlineData(0, 1, 0, 1)]
+        [InlineData(1, 0, 0, 2)]
+        [InlineData(2, 0, 1, 2)]
+        public void ResultCompletesTheTierGrantsItsItemAndCarriesTheRest(int _level, int _hearts, int _aims, int _pickupsUnlocked)
+        {
+            Start();
+            PersistentPlayerData data = Player.PersistentData;
+            float stored = Player.JuiceDataList[_level].AccumulatedValue - 2f;
+            int hearts = data.Hearts;
+            data.JuiceLevel = _level;
+            data.Juice = stored;
+            Player.UpdatePickupsUnlocked();
+
+            Crash();
+            Run("click DieGiveUp", "wait 10");
+
+            int collected = Player.NumBottles;
+            var meter = Game.UIContainer.GetComponentInChildren<ResultPanel>(true).UnoShaderHelper.materialsList[0].animate[0].UVOffset;
+            Assert.InRange(collected, 3, 30);
+            Assert.Equal(stored + collected, (float)data.Juice);
+            Assert.Equal(_level + 1, (int)data.JuiceLevel);
+            Assert.Equal(hearts + _hearts, (int)data.Hearts);
+            Assert.Equal(_hearts, (int)data.HeartsCollected);
+            Assert.Equal(_aims, (int)data.AimHelper);
+            Assert.Equal(_pickupsUnlocked, Player.PickupsUnlocked);
+            Assert.Equal(-0.5f * (collected - 2) / Player.JuiceDataList[_level + 1].ValueNeeded, meter.y, 4);
+        }
+    }
+}
