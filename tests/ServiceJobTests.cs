@@ -169,6 +169,7 @@ namespace CannonRun.Tests
         public void TheDebugSavePanelDeletesAndCorruptsCopiesAndResetSaveStartsAfresh()
         {
             Start();
+            Player.PersistentData.Hearts = 3;
             Player.Save();
             string screen = Run("click SaveTools");
             Assert.Contains("[TestSaveGamePanel] buttons: SaveDeleteAll SaveDeleteBackupCloud", screen);
@@ -177,8 +178,11 @@ namespace CannonRun.Tests
             Assert.Contains("dialog: Error: crsvg.dat type:file not Found!", screen);
             Assert.Contains("dialog: Error: game data is now currupted and save to crsvg.dat Type:prefs", screen);
             Assert.False(File.Exists(Path.Combine(DataPath, SaveGameManager.SAVE_GAME_FILE)));
-
             Assert.DoesNotContain("[TestSaveGamePanel]", Run("wait 0.3", "tap", "wait 0.3"));
+
+            // The corrupted copy is not trusted: with no other copy the next launch starts afresh.
+            Start();
+            Assert.Equal(10, (int)Player.PersistentData.Hearts);
 
             Player.PersistentData.Hearts = 3;
             Player.Save();
