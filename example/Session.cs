@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Text;
 using CannonRun;
 using DoozyUI;
@@ -25,7 +24,6 @@ namespace Example
 
         public Session(string _dataPath, int _seed = 0, bool _editor = false, bool _offline = false)
         {
-            Directory.CreateDirectory(_dataPath);
             Host.Reset(_dataPath, _seed, _editor, _offline);
             // The store's price list, as its console holds it.
             StandInStore.SetPrice("hearts_pack_25", "0,99 €");

@@ -1,10 +1,8 @@
 // Working replacement for Anti-Cheat Toolkit's ObscuredBool: a bool kept as 0 or 1 XOR-ed with a
 // random key.
-using System;
-
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
-    public struct ObscuredBool : IEquatable<ObscuredBool>
+    public struct ObscuredBool
     {
         private int m_key;
         private int m_hidden;
@@ -28,26 +26,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator bool(ObscuredBool _value)
         {
             return _value.Value;
-        }
-
-        public bool Equals(ObscuredBool _other)
-        {
-            return Value == _other.Value;
-        }
-
-        public override bool Equals(object _other)
-        {
-            return _other is ObscuredBool && Equals((ObscuredBool)_other);
-        }
-
-        public override int GetHashCode()
-        {
-            return Value.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return Value.ToString();
         }
     }
 }

@@ -4,7 +4,7 @@ using System;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
-    public struct ObscuredDouble : IEquatable<ObscuredDouble>
+    public struct ObscuredDouble
     {
         private long m_key;
         private long m_hidden;
@@ -28,26 +28,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator double(ObscuredDouble _value)
         {
             return _value.Value;
-        }
-
-        public bool Equals(ObscuredDouble _other)
-        {
-            return Value.Equals(_other.Value);
-        }
-
-        public override bool Equals(object _other)
-        {
-            return _other is ObscuredDouble && Equals((ObscuredDouble)_other);
-        }
-
-        public override int GetHashCode()
-        {
-            return Value.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return Value.ToString();
         }
     }
 }

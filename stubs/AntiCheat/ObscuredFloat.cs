@@ -4,7 +4,7 @@ using System;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
-    public struct ObscuredFloat : IEquatable<ObscuredFloat>
+    public struct ObscuredFloat
     {
         private int m_key;
         private int m_hidden;
@@ -28,26 +28,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator float(ObscuredFloat _value)
         {
             return _value.Value;
-        }
-
-        public bool Equals(ObscuredFloat _other)
-        {
-            return Value.Equals(_other.Value);
-        }
-
-        public override bool Equals(object _other)
-        {
-            return _other is ObscuredFloat && Equals((ObscuredFloat)_other);
-        }
-
-        public override int GetHashCode()
-        {
-            return Value.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return Value.ToString();
         }
     }
 }

@@ -1,13 +1,11 @@
 // Working replacement for Anti-Cheat Toolkit's ObscuredInt: an int kept XOR-ed with a random key.
-using System;
-
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     /// <summary>
     /// Behaves like an int through implicit conversions; memory holds only the XOR-ed value.
     /// The default (key 0, hidden 0) is 0.
     /// </summary>
-    public struct ObscuredInt : IEquatable<ObscuredInt>
+    public struct ObscuredInt
     {
         private int m_key;
         private int m_hidden;
@@ -53,20 +51,8 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return new ObscuredInt(_value.Value - 1);
         }
 
-        public bool Equals(ObscuredInt _other)
-        {
-            return Value == _other.Value;
-        }
 
-        public override bool Equals(object _other)
-        {
-            return _other is ObscuredInt && Equals((ObscuredInt)_other);
-        }
 
-        public override int GetHashCode()
-        {
-            return Value.GetHashCode();
-        }
 
         public override string ToString()
         {

@@ -1,9 +1,7 @@
 // Working replacement for Anti-Cheat Toolkit's ObscuredLong: a long kept XOR-ed with a random key.
-using System;
-
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
-    public struct ObscuredLong : IEquatable<ObscuredLong>
+    public struct ObscuredLong
     {
         private long m_key;
         private long m_hidden;
@@ -27,26 +25,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator long(ObscuredLong _value)
         {
             return _value.Value;
-        }
-
-        public bool Equals(ObscuredLong _other)
-        {
-            return Value == _other.Value;
-        }
-
-        public override bool Equals(object _other)
-        {
-            return _other is ObscuredLong && Equals((ObscuredLong)_other);
-        }
-
-        public override int GetHashCode()
-        {
-            return Value.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return Value.ToString();
         }
     }
 }

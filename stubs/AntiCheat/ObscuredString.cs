@@ -1,14 +1,12 @@
 // Working replacement for Anti-Cheat Toolkit's ObscuredString: a string whose characters are kept
 // XOR-ed with a random key.
-using System;
-
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     /// <summary>
     /// Equal by value, so a HashSet&lt;ObscuredString&gt; finds a plain string converted to it.
     /// A null string converts to and from null.
     /// </summary>
-    public sealed class ObscuredString : IEquatable<ObscuredString>
+    public sealed class ObscuredString
     {
         private readonly char m_key;
         private readonly char[] m_hidden;
@@ -49,24 +47,14 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return _value == null ? null : _value.Value;
         }
 
-        public bool Equals(ObscuredString _other)
-        {
-            return !ReferenceEquals(_other, null) && Value == _other.Value;
-        }
-
         public override bool Equals(object _other)
         {
-            return Equals(_other as ObscuredString);
+            return _other is ObscuredString other && Value == other.Value;
         }
 
         public override int GetHashCode()
         {
             return Value.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return Value;
         }
     }
 }

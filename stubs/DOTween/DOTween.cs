@@ -20,7 +20,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Kills every tween with that id; with _complete they first jump to their end.</summary>
-        public static int Kill(object _id, bool _complete = false)
+        public static int Kill(object _id, bool _complete)
         {
             return TweenManager.Kill(_tween => Equals(_tween.m_id, _id), _complete);
         }

@@ -38,7 +38,6 @@ namespace DG.Tweening
         public Sequence Insert(float _time, Tween _tween)
         {
             TweenManager.Remove(_tween);
-            _tween.m_sequence = this;
             m_items.Add(new Item { Start = _time, Tween = _tween });
             m_duration = Math.Max(m_duration, _time + _tween.FullLength());
             return this;

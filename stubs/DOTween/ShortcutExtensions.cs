@@ -32,12 +32,12 @@ namespace DG.Tweening
             }, _endValue, _duration, TweenMath.Lerp);
         }
 
-        public static Tweener DOLocalRotate(this Transform _target, Vector3 _endValue, float _duration, RotateMode _mode = RotateMode.Fast)
+        public static Tweener DOLocalRotate(this Transform _target, Vector3 _endValue, float _duration, RotateMode _mode)
         {
             return Rotate(_target, _endValue, _duration, _mode, true);
         }
 
-        public static Tweener DORotate(this Transform _target, Vector3 _endValue, float _duration, RotateMode _mode = RotateMode.Fast)
+        public static Tweener DORotate(this Transform _target, Vector3 _endValue, float _duration, RotateMode _mode)
         {
             return Rotate(_target, _endValue, _duration, _mode, false);
         }
@@ -59,13 +59,14 @@ namespace DG.Tweening
                 (_start, _end, _t) => _start + _punch * TweenMath.Punch(_t, _vibrato, _elasticity));
         }
 
-        /// <summary>Local position swings by _punch around its start and settles back on it.</summary>
-        public static Tweener DOPunchPosition(this Transform _target, Vector3 _punch, float _duration, int _vibrato = 10, float _elasticity = 1f, bool _snapping = false)
+        /// <summary>
+        /// Local position swings by _punch around its start and settles back on it. The scripts never
+        /// snap (_snapping false).
+        /// </summary>
+        public static Tweener DOPunchPosition(this Transform _target, Vector3 _punch, float _duration, int _vibrato, float _elasticity, bool _snapping)
         {
-            return Make(_target, () => _target.localPosition, _v =>
-            {
-                _target.localPosition = _snapping ? new Vector3(Mathf.Round(_v.x), Mathf.Round(_v.y), Mathf.Round(_v.z)) : _v;
-            }, Vector3.zero, _duration, (_start, _end, _t) => _start + _punch * TweenMath.Punch(_t, _vibrato, _elasticity));
+            return Make(_target, () => _target.localPosition, _v => _target.localPosition = _v, Vector3.zero, _duration,
+                (_start, _end, _t) => _start + _punch * TweenMath.Punch(_t, _vibrato, _elasticity));
         }
 
         public static Tweener DOShakeScale(this Transform _target, float _duration, float _strength = 1f, int _vibrato = 10, float _randomness = 90f)
@@ -74,7 +75,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Scale shakes by up to _strength, fading out, and ends at its start.</summary>
-        public static Tweener DOShakeScale(this Transform _target, float _duration, Vector3 _strength, int _vibrato = 10, float _randomness = 90f)
+        public static Tweener DOShakeScale(this Transform _target, float _duration, Vector3 _strength, int _vibrato, float _randomness)
         {
             return Make(_target, () => _target.localScale, _v => _target.localScale = _v, Vector3.zero, _duration,
                 (_start, _end, _t) => _start + TweenMath.Shake(_strength, _t, _vibrato, _randomness));

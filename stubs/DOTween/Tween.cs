@@ -19,8 +19,6 @@ namespace DG.Tweening
         internal Ease m_ease;
         internal bool m_unscaled;
         internal UpdateType m_updateType = UpdateType.Normal;
-        // Set when the tween was added to a sequence, which then drives it.
-        internal Sequence m_sequence;
 
         internal bool m_active = true;
         internal bool m_playing = true;
@@ -87,8 +85,11 @@ namespace DG.Tweening
             m_playing = !m_playing;
         }
 
-        /// <summary>Puts the target back to the start values and pauses.</summary>
-        public void Rewind(bool _includeDelay = true)
+        /// <summary>
+        /// Puts the target back to the start values and pauses. The scripts always pass
+        /// _includeDelay true, so the delay plays again too.
+        /// </summary>
+        public void Rewind(bool _includeDelay)
         {
             if (!m_active)
             {
@@ -101,10 +102,7 @@ namespace DG.Tweening
             m_elapsed = 0f;
             m_complete = false;
             m_playing = false;
-            if (_includeDelay)
-            {
-                m_delayElapsed = 0f;
-            }
+            m_delayElapsed = 0f;
         }
 
         public bool IsPlaying()

@@ -38,7 +38,7 @@ namespace DG.Tweening
             return _tween;
         }
 
-        public static T SetUpdate<T>(this T _tween, UpdateType _updateType, bool _isIndependentUpdate = false) where T : Tween
+        public static T SetUpdate<T>(this T _tween, UpdateType _updateType, bool _isIndependentUpdate) where T : Tween
         {
             _tween.m_updateType = _updateType;
             _tween.m_unscaled = _isIndependentUpdate;

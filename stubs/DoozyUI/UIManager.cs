@@ -38,9 +38,6 @@ namespace DoozyUI
             get { return s_gamePaused; }
         }
 
-        /// <summary>Set by DisableBackButton: the game handles the back button itself.</summary>
-        public static bool backButtonDisabled { get; private set; }
-
         /// <summary>Pausing stops game time (Time.timeScale 0); unpausing restores the scale it had.</summary>
         public static void TogglePause()
         {
@@ -57,9 +54,9 @@ namespace DoozyUI
             }
         }
 
+        // The game handles the back button itself; the stand-in has no back-button handling to turn off.
         public static void DisableBackButton()
         {
-            backButtonDisabled = true;
         }
 
         /// <summary>Activates every UIElement with that name, inactive ones included.</summary>
@@ -179,7 +176,6 @@ namespace DoozyUI
             s_timeScaleBeforePause = 1f;
             s_queue.Clear();
             s_queuedShown = null;
-            backButtonDisabled = false;
         }
 
         private void Awake()

@@ -13,18 +13,17 @@ namespace DoozyUI
         public TextMeshProUGUI title;
         public TextMeshProUGUI message;
         public Image icon;
-        /// <summary>Seconds the hide animation takes; the notification is destroyed after it.</summary>
-        public float outAnimationsTime;
 
         // Real seconds left before it hides itself; not positive: stays until hidden.
         private float m_lifetime;
 
+        // No out animation plays here, so nothing waits for one.
         public float GetOutAnimationsTimeAndDelay()
         {
-            return outAnimationsTime;
+            return 0f;
         }
 
-        /// <summary>Hides the container and destroys the notification once the out animation is over.</summary>
+        /// <summary>Hides the container and destroys the notification.</summary>
         public void HideNotification()
         {
             m_lifetime = 0f;
@@ -32,7 +31,7 @@ namespace DoozyUI
             {
                 notificationContainer.gameObject.SetActive(false);
             }
-            Destroy(gameObject, GetOutAnimationsTimeAndDelay());
+            Destroy(gameObject);
         }
 
         internal void Setup(float _lifetime, string _title, string _message, Sprite _icon)

@@ -20,7 +20,6 @@ internal static class ES2Format
         Float,
         Double,
         Bool,
-        String,
         StringSet,
         Transform,
         Color
@@ -40,7 +39,6 @@ internal static class ES2Format
         if (_type == typeof(float)) return ValueType.Float;
         if (_type == typeof(double)) return ValueType.Double;
         if (_type == typeof(bool)) return ValueType.Bool;
-        if (_type == typeof(string)) return ValueType.String;
         if (_type == typeof(HashSet<string>)) return ValueType.StringSet;
         if (_type == typeof(Transform)) return ValueType.Transform;
         if (_type == typeof(Color)) return ValueType.Color;
@@ -59,7 +57,6 @@ internal static class ES2Format
         case ValueType.Float: writer.Write((float)_value); break;
         case ValueType.Double: writer.Write((double)_value); break;
         case ValueType.Bool: writer.Write((bool)_value); break;
-        case ValueType.String: writer.Write((string)_value); break;
         case ValueType.StringSet:
             var set = (HashSet<string>)_value;
             writer.Write(set.Count);
@@ -156,7 +153,6 @@ internal static class ES2Format
             case ValueType.Float: return reader.ReadSingle();
             case ValueType.Double: return reader.ReadDouble();
             case ValueType.Bool: return reader.ReadBoolean();
-            case ValueType.String: return reader.ReadString();
             case ValueType.StringSet:
                 int count = reader.ReadInt32();
                 var set = new HashSet<string>();

@@ -31,7 +31,7 @@ public class ES2Writer : IDisposable
     }
 
     /// <summary>
-    /// Writes a value under a tag: int, long, float, double, bool, string, HashSet&lt;string&gt;,
+    /// Writes a value under a tag: int, long, float, double, bool, HashSet&lt;string&gt;,
     /// Transform or Color; any other type throws.
     /// </summary>
     public void Write<T>(T _value, string _tag)

@@ -58,7 +58,7 @@ namespace HedgehogTeam.EasyTouch
         {
             if (_handler != null)
             {
-                _handler(new Gesture { position = Input.mousePosition, m_overUI = m_downOverUI });
+                _handler(new Gesture { m_overUI = m_downOverUI });
             }
         }
     }

@@ -8,8 +8,6 @@ public class GoogleAnalyticsV4
 {
     private static GoogleAnalyticsV4 s_instance;
 
-    private int m_dispatchPeriod;
-
     static GoogleAnalyticsV4()
     {
         Host.Resetting += OnResetting;
@@ -27,15 +25,10 @@ public class GoogleAnalyticsV4
         }
     }
 
-    /// <summary>Seconds between sends of the queued hits.</summary>
+    /// <summary>Seconds between sends of the queued hits; recorded only, as nothing is sent.</summary>
     public int dispatchPeriod
     {
-        get { return m_dispatchPeriod; }
-        set
-        {
-            m_dispatchPeriod = value;
-            Host.Record("analytics", "dispatchPeriod " + value.ToString(CultureInfo.InvariantCulture));
-        }
+        set { Host.Record("analytics", "dispatchPeriod " + value.ToString(CultureInfo.InvariantCulture)); }
     }
 
     public void StartSession()

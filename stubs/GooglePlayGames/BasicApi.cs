@@ -5,7 +5,6 @@ namespace GooglePlayGames.BasicApi
     public enum DataSource
     {
         ReadCacheOrNetwork,
-        ReadNetworkOnly,
     }
 
     public class PlayGamesClientConfiguration

@@ -15,8 +15,6 @@ namespace GooglePlayGames
     public class PlayGamesPlatform : ISocialPlatform
     {
         private static PlayGamesPlatform s_instance;
-        // Incremental achievements as the game's console defines them: id -> total steps.
-        private static readonly Dictionary<string, int> s_totalSteps = new Dictionary<string, int>();
         private static readonly List<KeyValuePair<int, Action>> s_pending = new List<KeyValuePair<int, Action>>();
         private static PlayGamesUpdater s_updater;
 
@@ -35,7 +33,11 @@ namespace GooglePlayGames
             m_savedGame = new SavedGameClient(this, _configuration.SavedGamesEnabled);
         }
 
-        public static bool DebugLogEnabled { get; set; }
+        // The plugin's own logging; the stand-in has none.
+        public static bool DebugLogEnabled
+        {
+            set { }
+        }
 
         /// <summary>The platform; without InitializeInstance it has the default configuration.</summary>
         public static PlayGamesPlatform Instance
@@ -64,15 +66,6 @@ namespace GooglePlayGames
             return Instance;
         }
 
-        /// <summary>
-        /// Host hook, not plugin API: the server's console defines that achievement as incremental
-        /// with that many steps. Other achievements are standard ones.
-        /// </summary>
-        public static void DefineIncrementalAchievement(string _id, int _totalSteps)
-        {
-            s_totalSteps[_id] = _totalSteps;
-        }
-
         public ILocalUser localUser { get { return m_localUser; } }
 
         public ISavedGameClient SavedGame { get { return m_savedGame; } }
@@ -84,8 +77,8 @@ namespace GooglePlayGames
         }
 
         /// <summary>
-        /// 100 unlocks a standard achievement and 0 reveals it; an incremental one gets at least
-        /// that share of its steps.
+        /// 100 unlocks the achievement; a smaller report (0 reveals it) puts it in the player's
+        /// list with the percent it had.
         /// </summary>
         public void ReportProgress(string _id, double _progress, Action<bool> _callback)
         {
@@ -95,37 +88,26 @@ namespace GooglePlayGames
                 _callback?.Invoke(false);
                 return;
             }
-            int totalSteps;
-            AchievementState state = AchievementState.Read(_id);
-            if (s_totalSteps.TryGetValue(_id, out totalSteps))
+            Dictionary<string, string> rows = GameServer.ReadTable(GameServer.ACHIEVEMENTS_TABLE);
+            if (_progress >= 100.0 || !rows.ContainsKey(_id))
             {
-                state.SetSteps(Math.Max(state.Steps, (int)Math.Round(_progress / 100.0 * totalSteps)), totalSteps);
+                rows[_id] = _progress >= 100.0 ? "100" : "0";
+                GameServer.WriteTable(GameServer.ACHIEVEMENTS_TABLE, rows);
             }
-            else if (_progress >= 100.0)
-            {
-                state.Percent = 100.0;
-            }
-            state.Write();
             _callback?.Invoke(true);
         }
 
-        /// <summary>Adds steps to an incremental achievement; a standard one answers false.</summary>
+        /// <summary>
+        /// The server here defines no incremental achievements, so every increment is refused as
+        /// for a standard one.
+        /// </summary>
         public void IncrementAchievement(string _id, int _steps, Action<bool> _callback)
         {
             Host.Record("service", "IncrementAchievement " + _id + " " + _steps);
-            int totalSteps;
-            if (!m_authenticated || !s_totalSteps.TryGetValue(_id, out totalSteps))
-            {
-                _callback?.Invoke(false);
-                return;
-            }
-            AchievementState state = AchievementState.Read(_id);
-            state.SetSteps(Math.Min(totalSteps, state.Steps + _steps), totalSteps);
-            state.Write();
-            _callback?.Invoke(true);
+            _callback?.Invoke(false);
         }
 
-        /// <summary>Every achievement the player has revealed or made progress on; null when signed out.</summary>
+        /// <summary>Every achievement the player has revealed or unlocked; null when signed out.</summary>
         public void LoadAchievements(Action<IAchievement[]> _callback)
         {
             Host.Record("service", "LoadAchievements");
@@ -135,9 +117,9 @@ namespace GooglePlayGames
                 return;
             }
             List<IAchievement> achievements = new List<IAchievement>();
-            foreach (string id in GameServer.ReadTable(GameServer.ACHIEVEMENTS_TABLE).Keys)
+            foreach (KeyValuePair<string, string> row in GameServer.ReadTable(GameServer.ACHIEVEMENTS_TABLE))
             {
-                achievements.Add(new PlayGamesAchievement(id, AchievementState.Read(id).Percent));
+                achievements.Add(new PlayGamesAchievement(row.Key, double.Parse(row.Value, CultureInfo.InvariantCulture)));
             }
             _callback(achievements.ToArray());
         }
@@ -214,10 +196,8 @@ namespace GooglePlayGames
         {
             // Sign-in is per run; what the server stored stays in its folder.
             s_instance = null;
-            s_totalSteps.Clear();
             s_pending.Clear();
             s_updater = null;
-            DebugLogEnabled = false;
         }
 
         private sealed class PlayGamesLocalUser : ILocalUser
@@ -236,46 +216,6 @@ namespace GooglePlayGames
                 m_platform.Authenticate(_callback);
             }
         }
-
-        /// <summary>One row of the server's achievement table: "percent;steps".</summary>
-        private sealed class AchievementState
-        {
-            private readonly string m_id;
-
-            private AchievementState(string _id)
-            {
-                m_id = _id;
-            }
-
-            public double Percent { get; set; }
-            public int Steps { get; private set; }
-
-            public static AchievementState Read(string _id)
-            {
-                AchievementState state = new AchievementState(_id);
-                string row;
-                if (GameServer.ReadTable(GameServer.ACHIEVEMENTS_TABLE).TryGetValue(_id, out row))
-                {
-                    string[] parts = row.Split(';');
-                    state.Percent = double.Parse(parts[0], CultureInfo.InvariantCulture);
-                    state.Steps = int.Parse(parts[1], CultureInfo.InvariantCulture);
-                }
-                return state;
-            }
-
-            public void SetSteps(int _steps, int _totalSteps)
-            {
-                Steps = _steps;
-                Percent = 100.0 * _steps / _totalSteps;
-            }
-
-            public void Write()
-            {
-                Dictionary<string, string> rows = GameServer.ReadTable(GameServer.ACHIEVEMENTS_TABLE);
-                rows[m_id] = Percent.ToString("R", CultureInfo.InvariantCulture) + ";" + Steps.ToString(CultureInfo.InvariantCulture);
-                GameServer.WriteTable(GameServer.ACHIEVEMENTS_TABLE, rows);
-            }
-        }
     }
 
     /// <summary>An achievement as LoadAchievements returns it.</summary>
@@ -287,9 +227,8 @@ namespace GooglePlayGames
             percentCompleted = _percentCompleted;
         }
 
-        public string id { get; set; }
-        public double percentCompleted { get; set; }
-        public bool completed { get { return percentCompleted >= 100.0; } }
+        public string id { get; }
+        public double percentCompleted { get; }
     }
 
     /// <summary>Hidden object that lets the platform answer sign-ins in the engine's frame loop.</summary>

@@ -11,7 +11,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public enum SavedGameRequestStatus
     {
         Success = 1,
-        TimeoutError = -1,
         InternalError = -2,
         AuthenticationError = -3,
         BadInputError = -4,
@@ -20,8 +19,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public enum ConflictResolutionStrategy
     {
         UseLongestPlaytime,
-        UseOriginal,
-        UseUnmerged,
     }
 
     public interface ISavedGameMetadata

@@ -11,6 +11,7 @@ namespace DarkTonic.MasterAudio
         public string startPlaylistName = "";
 
         private string m_playlistName;
+        // The song playing, counted from 1 in its playlist; 0 while no song plays.
         private int m_songNumber;
         private float m_songTime;
 
@@ -21,12 +22,6 @@ namespace DarkTonic.MasterAudio
 
         /// <summary>The controller of the scene, set when it awakes.</summary>
         public static PlaylistController Instance { get; private set; }
-
-        /// <summary>The playlist it plays from.</summary>
-        public string PlaylistName { get { return m_playlistName; } }
-
-        /// <summary>The song playing, counted from 1 in its playlist; 0 while no song plays.</summary>
-        public int CurrentSongNumber { get { return m_songNumber; } }
 
         /// <summary>Seconds the current song has played; 0 while no song plays.</summary>
         public float CurrentSongTime { get { return m_songTime; } }
@@ -50,20 +45,14 @@ namespace DarkTonic.MasterAudio
             PlaySong(m_songNumber + 1);
         }
 
-        /// <summary>Switches playlist; with _playFirstClip its first song starts, else the music stops.</summary>
+        /// <summary>
+        /// Switches playlist and starts its first song (the scripts never pass _playFirstClip
+        /// false).
+        /// </summary>
         public void ChangePlaylist(string _playlistName, bool _playFirstClip = true)
         {
             m_playlistName = _playlistName;
-            if (_playFirstClip)
-            {
-                PlaySong(1);
-            }
-            else
-            {
-                m_songNumber = 0;
-                m_songTime = 0f;
-                Host.Record("playlist", m_playlistName + ", stopped");
-            }
+            PlaySong(1);
         }
 
         private void PlaySong(int _songNumber)

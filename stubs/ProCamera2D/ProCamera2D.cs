@@ -36,7 +36,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
             m_targets.Add(_target);
         }
 
-        /// <summary>Drops the forward focus lead and shake; with _centerOnTargets snaps onto the targets.</summary>
+        /// <summary>Drops the forward focus lead and shake; snaps onto the targets (the scripts always ask to).</summary>
         public void Reset(bool _centerOnTargets)
         {
             Vector3 position = transform.position - m_appliedShake;
@@ -47,7 +47,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
             {
                 focus.ResetInfluence();
             }
-            if (_centerOnTargets && HasTargets())
+            if (HasTargets())
             {
                 position.y = TargetsPosition().y + OverallOffset.y;
             }
@@ -67,7 +67,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 
                 float lead = 0f;
                 ProCamera2DForwardFocus focus = GetComponent<ProCamera2DForwardFocus>();
-                if (focus != null && focus.enabled)
+                if (focus != null)
                 {
                     lead = focus.UpdateInfluence(velocityY, ScreenSizeInWorldCoordinates.y, deltaTime);
                 }

@@ -1,6 +1,6 @@
-// Stand-in for the Supersonic ad SDK's agent (Supersonic.Agent): an ad network that always has ads.
-// Calls are recorded ("ads"); their events follow a few frames later, stepped by a hidden updater.
-// Failure events come only when the host asks for them with FailNext.
+// Stand-in for the Supersonic ad SDK's agent (Supersonic.Agent): an ad network that always has ads and
+// never fails. Calls are recorded ("ads"); their events follow a few frames later, stepped by a hidden
+// updater.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,10 +11,8 @@ namespace Supersonic
     {
         // Frames between a call and its first event, and between the events of one ad.
         private const int EVENT_FRAMES = 3;
-        private const int FORCED_ERROR_CODE = 520;
 
         private static readonly List<KeyValuePair<int, Action>> s_pending = new List<KeyValuePair<int, Action>>();
-        private static readonly HashSet<string> s_failNext = new HashSet<string>();
         private static SupersonicUpdater s_updater;
         private static bool s_rewardedVideoInitialised;
         private static bool s_interstitialReady;
@@ -22,15 +20,6 @@ namespace Supersonic
         static Agent()
         {
             Host.Resetting += OnResetting;
-        }
-
-        /// <summary>
-        /// Host hook, not SDK API: the next call of that name ("initInterstitial", "initRewardedVideo",
-        /// "loadInterstitial", "showInterstitial", "showRewardedVideo") raises its failure event.
-        /// </summary>
-        public static void FailNext(string _call)
-        {
-            s_failNext.Add(_call);
         }
 
         public static void start()
@@ -61,11 +50,6 @@ namespace Supersonic
         public static void initRewardedVideo(string _appKey, string _userId)
         {
             Host.Record("ads", "initRewardedVideo " + _appKey + " " + _userId);
-            if (TakeFailure("initRewardedVideo"))
-            {
-                Later(EVENT_FRAMES, () => SupersonicEvents.RewardedVideoInitFail(ForcedError("initRewardedVideo")));
-                return;
-            }
             Later(EVENT_FRAMES, () =>
             {
                 s_rewardedVideoInitialised = true;
@@ -81,36 +65,20 @@ namespace Supersonic
         public static void showRewardedVideo()
         {
             Host.Record("ads", "showRewardedVideo");
-            if (TakeFailure("showRewardedVideo"))
-            {
-                Later(EVENT_FRAMES, () => SupersonicEvents.RewardedVideoShowFail(ForcedError("showRewardedVideo")));
-                return;
-            }
             Later(EVENT_FRAMES, SupersonicEvents.RewardedVideoAdOpened);
-            Later(2 * EVENT_FRAMES, () => SupersonicEvents.RewardedVideoAdRewarded(
-                new SupersonicPlacement("DefaultRewardedVideo", "Virtual Item", 1)));
+            Later(2 * EVENT_FRAMES, () => SupersonicEvents.RewardedVideoAdRewarded(new SupersonicPlacement()));
             Later(3 * EVENT_FRAMES, SupersonicEvents.RewardedVideoAdClosed);
         }
 
         public static void initInterstitial(string _appKey, string _userId)
         {
             Host.Record("ads", "initInterstitial " + _appKey + " " + _userId);
-            if (TakeFailure("initInterstitial"))
-            {
-                Later(EVENT_FRAMES, () => SupersonicEvents.InterstitialInitFailed(ForcedError("initInterstitial")));
-                return;
-            }
             Later(EVENT_FRAMES, SupersonicEvents.InterstitialInitSuccess);
         }
 
         public static void loadInterstitial()
         {
             Host.Record("ads", "loadInterstitial");
-            if (TakeFailure("loadInterstitial"))
-            {
-                Later(EVENT_FRAMES, () => SupersonicEvents.InterstitialLoadFailed(ForcedError("loadInterstitial")));
-                return;
-            }
             Later(EVENT_FRAMES, () =>
             {
                 s_interstitialReady = true;
@@ -126,11 +94,6 @@ namespace Supersonic
         public static void showInterstitial()
         {
             Host.Record("ads", "showInterstitial");
-            if (TakeFailure("showInterstitial"))
-            {
-                Later(EVENT_FRAMES, () => SupersonicEvents.InterstitialShowFailed(ForcedError("showInterstitial")));
-                return;
-            }
             // The loaded ad is used up; the next one needs another load.
             s_interstitialReady = false;
             Later(EVENT_FRAMES, SupersonicEvents.InterstitialShowSuccess);
@@ -163,20 +126,9 @@ namespace Supersonic
             s_pending.Add(new KeyValuePair<int, Action>(Time.frameCount + _frames, _action));
         }
 
-        private static bool TakeFailure(string _call)
-        {
-            return s_failNext.Remove(_call);
-        }
-
-        private static SupersonicError ForcedError(string _call)
-        {
-            return new SupersonicError(FORCED_ERROR_CODE, _call + " failed");
-        }
-
         private static void OnResetting()
         {
             s_pending.Clear();
-            s_failNext.Clear();
             s_updater = null;
             s_rewardedVideoInitialised = false;
             s_interstitialReady = false;

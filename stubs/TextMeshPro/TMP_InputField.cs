@@ -1,5 +1,4 @@
-// Stand-in for TextMeshPro's TMP_InputField (TMPro): holds the text the player typed (the
-// example host sets it).
+// Stand-in for TextMeshPro's TMP_InputField (TMPro): holds the text the player typed.
 using UnityEngine;
 
 namespace TMPro

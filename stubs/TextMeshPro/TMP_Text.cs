@@ -1,16 +1,15 @@
-// Stand-in for TextMeshPro's TMP_Text (TMPro): the text and colour both text components hold.
+// Stand-in for TextMeshPro's TMP_Text (TMPro): the text both text components hold.
 using UnityEngine;
 
 namespace TMPro
 {
     /// <summary>
-    /// Nothing is rendered; the example host reads text and color to print the screen. Both are
+    /// Nothing is rendered; the example host reads text to print the screen. The text is
     /// serialized, so a copied prefab keeps its texts.
     /// </summary>
     public abstract class TMP_Text : MonoBehaviour
     {
         [SerializeField] private string m_text = string.Empty;
-        [SerializeField] private Color m_color = Color.white;
 
         public string text
         {
@@ -18,10 +17,10 @@ namespace TMPro
             set { m_text = value; }
         }
 
+        // Nothing is drawn, so the colour the scripts set is not kept.
         public Color color
         {
-            get { return m_color; }
-            set { m_color = value; }
+            set { }
         }
     }
 }

@@ -23,7 +23,6 @@ public class UNOShaderHelper : MonoBehaviour
 
     public class Offset
     {
-        public float x;
         public float y;
     }
 }

@@ -64,7 +64,7 @@ namespace UnityEngine
         {
             foreach (Component c in World.s_components.ToArray())
             {
-                if (c is Animator animator && !animator.m_destroyed && animator.enabled && animator.m_gameObject.IsLive && animator.m_gameObject.activeInHierarchy && animator.m_state != RESTING_STATE)
+                if (c is Animator animator && !animator.m_destroyed && animator.m_gameObject.IsLive && animator.m_gameObject.activeInHierarchy && animator.m_state != RESTING_STATE)
                 {
                     animator.m_stateTime += _deltaTime;
                     if (animator.m_stateTime >= STATE_TIME)

@@ -11,14 +11,14 @@ namespace UnityEngine
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
 
-        // The first enabled camera of an active live object tagged MainCamera.
+        // The first camera of an active live object tagged MainCamera.
         public static Camera main
         {
             get
             {
                 foreach (Component c in World.s_components)
                 {
-                    if (c is Camera camera && camera.enabled && c.m_gameObject.tag == "MainCamera" && c.m_gameObject.IsLive && c.m_gameObject.activeInHierarchy)
+                    if (c is Camera camera && c.m_gameObject.tag == "MainCamera" && c.m_gameObject.IsLive && c.m_gameObject.activeInHierarchy)
                     {
                         return camera;
                     }

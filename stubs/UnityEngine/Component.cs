@@ -26,28 +26,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool _includeInactive) { return m_gameObject.GetComponentsInChildren<T>(_includeInactive); }
     }
 
+    /// <summary>The scripts never disable a behaviour, so each one is enabled while its object is active.</summary>
     public class Behaviour : Component
     {
-        [NonSerialized] internal bool m_enabled = true;
-        // OnEnable was sent and OnDisable not yet: enabled and active in a live hierarchy.
+        // OnEnable was sent and OnDisable not yet: active in a live hierarchy.
         [NonSerialized] internal bool m_enabledCalled;
         [NonSerialized] internal bool m_started;
 
-        public bool enabled
-        {
-            get { return m_enabled; }
-            set
-            {
-                if (m_enabled == value)
-                {
-                    return;
-                }
-                m_enabled = value;
-                World.RefreshComponent(this);
-            }
-        }
-
-        public bool isActiveAndEnabled { get { return m_enabled && m_gameObject.activeInHierarchy; } }
+        public bool isActiveAndEnabled { get { return m_gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour

@@ -5,7 +5,8 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return Host.DebugBuild; } }
+        // The game runs here as a development build, with its debug tools.
+        public static bool isDebugBuild { get { return true; } }
 
         public static void Log(object _message) { Console.WriteLine(_message); }
         public static void LogWarning(object _message) { Console.WriteLine("Warning: " + _message); }

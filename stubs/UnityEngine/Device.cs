@@ -5,10 +5,7 @@ namespace UnityEngine
 {
     public enum DeviceType
     {
-        Unknown,
         Handheld,
-        Console,
-        Desktop,
     }
 
     public static class SystemInfo
@@ -32,7 +29,10 @@ namespace UnityEngine
 
     public static class Gizmos
     {
-        public static Color color { get; set; }
+        public static Color color
+        {
+            set { }
+        }
 
         public static void DrawLine(Vector3 _from, Vector3 _to)
         {

@@ -37,14 +37,9 @@ namespace UnityEngine
             Application.s_quitRequested = false;
             Application.targetFrameRate = -1;
             QualitySettings.antiAliasing = 0;
-            Input.simulateMouseWithTouches = true;
-            DebugBuild = true;
             PlayerPrefs.Load();
             Resetting?.Invoke();
         }
-
-        /// <summary>Debug.isDebugBuild; Reset turns it on.</summary>
-        public static bool DebugBuild { get; set; } = true;
 
         /// <summary>Objects created from now on are not awoken yet.</summary>
         public static void BeginScene()
@@ -78,16 +73,6 @@ namespace UnityEngine
         public static void RunFrame(float _deltaTime)
         {
             World.RunFrame(_deltaTime);
-        }
-
-        /// <summary>Frames of 1/60 s for that many seconds of unscaled time.</summary>
-        public static void Run(float _seconds)
-        {
-            int frames = Math.Max(1, (int)Math.Round(_seconds * 60f));
-            for (int i = 0; i < frames && !Application.s_quitRequested; i++)
-            {
-                World.RunFrame(1f / 60f);
-            }
         }
 
         /// <summary>Live root objects, not hidden.</summary>

@@ -6,10 +6,8 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         Space = 32,
-        P = 112,
     }
 
     public static class Input
@@ -18,12 +16,15 @@ namespace UnityEngine
         private static readonly List<string> s_keysUp = new List<string>();
         private static bool s_pendingDown;
         private static bool s_pendingUp;
-        private static bool s_held;
         private static bool s_down;
         private static bool s_up;
         private static Vector3 s_position;
 
-        public static bool simulateMouseWithTouches { get; set; } = true;
+        // Touches already arrive as mouse button 0 here.
+        public static bool simulateMouseWithTouches
+        {
+            set { }
+        }
 
         public static Vector3 mousePosition { get { return s_position; } }
 
@@ -39,7 +40,6 @@ namespace UnityEngine
 
         // Button 0 is the touch; other buttons are never pressed.
         public static bool GetMouseButtonDown(int _button) { return _button == 0 && s_down; }
-        public static bool GetMouseButton(int _button) { return _button == 0 && s_held; }
         public static bool GetMouseButtonUp(int _button) { return _button == 0 && s_up; }
 
         internal static void FeedKeyUp(string _name)
@@ -65,19 +65,12 @@ namespace UnityEngine
             s_pendingKeysUp.Clear();
             s_down = s_pendingDown;
             s_up = s_pendingUp;
-            // Released this frame reads as not held, unless it also went down this frame (a tap fed
-            // down and up before the same frame is seen held for that frame).
-            s_held = s_down || (s_held && !s_up);
             s_pendingDown = false;
             s_pendingUp = false;
         }
 
         internal static void EndFrame()
         {
-            if (s_up)
-            {
-                s_held = false;
-            }
             s_down = false;
             s_up = false;
             s_keysUp.Clear();
@@ -89,7 +82,6 @@ namespace UnityEngine
             s_keysUp.Clear();
             s_pendingDown = false;
             s_pendingUp = false;
-            s_held = false;
             s_down = false;
             s_up = false;
             s_position = Vector3.zero;

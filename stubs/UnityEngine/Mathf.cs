@@ -11,10 +11,8 @@ namespace UnityEngine
         public static float Abs(float _f) { return Math.Abs(_f); }
         public static float Sin(float _f) { return (float)Math.Sin(_f); }
         public static float Cos(float _f) { return (float)Math.Cos(_f); }
-        public static float Tan(float _f) { return (float)Math.Tan(_f); }
         public static float Min(float _a, float _b) { return _a < _b ? _a : _b; }
         public static float Max(float _a, float _b) { return _a > _b ? _a : _b; }
-        public static float Round(float _f) { return (float)Math.Round(_f, MidpointRounding.ToEven); }
         public static int RoundToInt(float _f) { return (int)Math.Round(_f, MidpointRounding.ToEven); }
 
         public static float Clamp(float _value, float _min, float _max) { return _value < _min ? _min : _value > _max ? _max : _value; }

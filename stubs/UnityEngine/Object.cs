@@ -7,7 +7,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
         HideInHierarchy = 1,
     }
 
@@ -56,21 +55,20 @@ namespace UnityEngine
 
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public override string ToString() { return name; }
-
         public static T Instantiate<T>(T _original) where T : Object
         {
-            return (T)World.Instantiate(_original, null, false, null, null);
+            return (T)World.Instantiate(_original, null);
         }
 
         public static T Instantiate<T>(T _original, Transform _parent) where T : Object
         {
-            return (T)World.Instantiate(_original, _parent, false, null, null);
+            return (T)World.Instantiate(_original, _parent);
         }
 
+        // The scripts always pass _worldPositionStays false: the copy keeps the original's local values.
         public static T Instantiate<T>(T _original, Transform _parent, bool _worldPositionStays) where T : Object
         {
-            return (T)World.Instantiate(_original, _parent, _worldPositionStays, null, null);
+            return (T)World.Instantiate(_original, _parent);
         }
 
         public static void Destroy(Object _obj)

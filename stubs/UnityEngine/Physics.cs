@@ -16,12 +16,11 @@ namespace UnityEngine
         // Pairs of colliders that overlapped at the last step, so only a new overlap is reported.
         private static readonly HashSet<(Collider, Collider)> s_contacts = new HashSet<(Collider, Collider)>();
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static Vector3 gravity { get { return new Vector3(0f, -9.81f, 0f); } }
 
         internal static void Reset()
         {
             s_contacts.Clear();
-            gravity = new Vector3(0f, -9.81f, 0f);
         }
 
         internal static void Step(float _dt)
@@ -195,12 +194,12 @@ namespace UnityEngine
         }
     }
 
+    // Centred on its object: the scene sets no centre offset.
     public sealed class SphereCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
 
-        internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
+        internal Vector3 WorldCenter { get { return transform.position; } }
 
         internal float WorldRadius
         {

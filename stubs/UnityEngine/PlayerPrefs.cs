@@ -16,9 +16,9 @@ namespace UnityEngine
 
         private static string FilePath { get { return Path.Combine(Application.persistentDataPath, FILE_NAME); } }
 
-        public static int GetInt(string _key, int _default = 0)
+        public static int GetInt(string _key)
         {
-            return s_values.TryGetValue(_key, out object value) && value is int i ? i : _default;
+            return s_values.TryGetValue(_key, out object value) && value is int i ? i : 0;
         }
 
         public static void SetInt(string _key, int _value)
@@ -27,9 +27,9 @@ namespace UnityEngine
             Save();
         }
 
-        public static string GetString(string _key, string _default = "")
+        public static string GetString(string _key)
         {
-            return s_values.TryGetValue(_key, out object value) && value is string s ? s : _default;
+            return s_values.TryGetValue(_key, out object value) && value is string s ? s : "";
         }
 
         public static void SetString(string _key, string _value)
@@ -55,7 +55,7 @@ namespace UnityEngine
             StringBuilder text = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in s_values)
             {
-                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
+                string type = pair.Value is int ? "i" : "s";
                 string value = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
                 text.Append(Escape(pair.Key)).Append('\t').Append(type).Append('\t').Append(Escape(value)).Append('\n');
             }
@@ -78,8 +78,7 @@ namespace UnityEngine
                     continue;
                 }
                 string value = Unescape(parts[2]);
-                s_values[Unescape(parts[0])] = parts[1] == "i" ? int.Parse(value, CultureInfo.InvariantCulture)
-                    : parts[1] == "f" ? float.Parse(value, CultureInfo.InvariantCulture) : (object)value;
+                s_values[Unescape(parts[0])] = parts[1] == "i" ? int.Parse(value, CultureInfo.InvariantCulture) : (object)value;
             }
         }
 

@@ -9,18 +9,6 @@ namespace UnityEngine
     public class Material : Object
     {
         [NonSerialized] private readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
-        [NonSerialized] private readonly Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
-
-        public Material()
-        {
-        }
-
-        public Material(Material _source)
-        {
-            name = _source.name;
-            m_colors = new Dictionary<string, Color>(_source.m_colors);
-            m_offsets = new Dictionary<string, Vector2>(_source.m_offsets);
-        }
 
         public Color color
         {
@@ -38,9 +26,9 @@ namespace UnityEngine
             m_colors[_name] = _color;
         }
 
+        // Nothing is drawn and nothing reads it back, so the offset is not kept.
         public void SetTextureOffset(string _name, Vector2 _offset)
         {
-            m_offsets[_name] = _offset;
         }
     }
 
@@ -58,28 +46,13 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        [NonSerialized] private bool m_instanced;
-
         public bool enabled = true;
         public Material sharedMaterial;
 
-        // The engine gives a renderer its own copy of the shared material on first use.
+        // The scripts only assign it; reading it (a per-renderer copy in the engine) never happens.
         public Material material
         {
-            get
-            {
-                if (!m_instanced && sharedMaterial != null)
-                {
-                    sharedMaterial = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" };
-                    m_instanced = true;
-                }
-                return sharedMaterial;
-            }
-            set
-            {
-                sharedMaterial = value;
-                m_instanced = true;
-            }
+            set { sharedMaterial = value; }
         }
     }
 
@@ -102,18 +75,15 @@ namespace UnityEngine
     {
     }
 
+    // Nothing is drawn and nothing reads the line back, so its points are not kept.
     public class LineRenderer : Renderer
     {
-        [NonSerialized] private Vector3[] m_positions = new Vector3[0];
-
         public void SetVertexCount(int _count)
         {
-            Array.Resize(ref m_positions, _count);
         }
 
         public void SetPosition(int _index, Vector3 _position)
         {
-            m_positions[_index] = _position;
         }
     }
 
@@ -145,6 +115,5 @@ namespace UnityEngine
     public sealed class CanvasGroup : Component
     {
         public float alpha = 1f;
-        public bool interactable = true;
     }
 }

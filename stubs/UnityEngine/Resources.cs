@@ -16,8 +16,6 @@ namespace UnityEngine
         }
 
         public string text { get { return m_text; } }
-
-        public override string ToString() { return m_text; }
     }
 
     public static class Resources
@@ -37,11 +35,6 @@ namespace UnityEngine
         public static T Load<T>(string _path) where T : Object
         {
             return Load(_path, typeof(T)) as T;
-        }
-
-        public static Object Load(string _path)
-        {
-            return Load(_path, typeof(Object));
         }
 
         public static Object Load(string _path, Type _type)

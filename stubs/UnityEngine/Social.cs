@@ -14,9 +14,8 @@ namespace UnityEngine.SocialPlatforms
 
     public interface IAchievement
     {
-        string id { get; set; }
-        double percentCompleted { get; set; }
-        bool completed { get; }
+        string id { get; }
+        double percentCompleted { get; }
     }
 
     public interface ISocialPlatform

@@ -5,9 +5,9 @@ namespace UnityEngine
     {
         internal static float s_deltaTime;
         internal static float s_unscaledDeltaTime;
+        // Scaled game time, for coroutine waits and delayed destroys.
         internal static float s_time;
         internal static float s_unscaledTime;
-        internal static float s_realtime;
         internal static int s_frameCount;
         // Inside a fixed step deltaTime reads as fixedDeltaTime, as in the engine.
         internal static bool s_inFixedStep;
@@ -17,9 +17,7 @@ namespace UnityEngine
 
         public static float deltaTime { get { return s_inFixedStep ? fixedDeltaTime : s_deltaTime; } }
         public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
-        public static float time { get { return s_time; } }
         public static float unscaledTime { get { return s_unscaledTime; } }
-        public static float realtimeSinceStartup { get { return s_realtime; } }
         public static int frameCount { get { return s_frameCount; } }
 
         internal static void Reset()
@@ -28,7 +26,6 @@ namespace UnityEngine
             s_unscaledDeltaTime = 0f;
             s_time = 0f;
             s_unscaledTime = 0f;
-            s_realtime = 0f;
             s_frameCount = 0;
             s_inFixedStep = false;
             timeScale = 1f;

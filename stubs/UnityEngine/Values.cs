@@ -26,18 +26,9 @@ namespace UnityEngine
         public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
         public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
 
-        public static Color Lerp(Color _a, Color _b, float _t)
-        {
-            _t = Mathf.Clamp01(_t);
-            return new Color(_a.r + (_b.r - _a.r) * _t, _a.g + (_b.g - _a.g) * _t, _a.b + (_b.b - _a.b) * _t, _a.a + (_b.a - _a.a) * _t);
-        }
-
-        public static bool operator ==(Color _a, Color _b) { return _a.r == _b.r && _a.g == _b.g && _a.b == _b.b && _a.a == _b.a; }
-        public static bool operator !=(Color _a, Color _b) { return !(_a == _b); }
-
-        public override bool Equals(object _other) { return _other is Color c && this == c; }
+        // Value equality; only the tests compare colours.
+        public override bool Equals(object _other) { return _other is Color c && r == c.r && g == c.g && b == c.b && a == c.a; }
         public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
-        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
     [Serializable]
@@ -47,14 +38,6 @@ namespace UnityEngine
         public float y;
         public float width;
         public float height;
-
-        public Rect(float _x, float _y, float _width, float _height)
-        {
-            x = _x;
-            y = _y;
-            width = _width;
-            height = _height;
-        }
 
         public float xMax
         {

@@ -162,13 +162,13 @@ namespace UnityEngine
                     mb.m_awoken = true;
                     Send(mb, "Awake");
                 }
-                if (mb.m_enabled && !mb.m_enabledCalled && !mb.m_destroyed && go.activeInHierarchy)
+                if (!mb.m_enabledCalled && !mb.m_destroyed && go.activeInHierarchy)
                 {
                     mb.m_enabledCalled = true;
                     Send(mb, "OnEnable");
                 }
             }
-            if (mb.m_enabledCalled && !(mb.m_enabled && go.activeInHierarchy && go.IsLive))
+            if (mb.m_enabledCalled && !(go.activeInHierarchy && go.IsLive))
             {
                 mb.m_enabledCalled = false;
                 Send(mb, "OnDisable");
@@ -272,7 +272,6 @@ namespace UnityEngine
             Time.s_deltaTime = dt * Time.timeScale;
             Time.s_time += Time.s_deltaTime;
             Time.s_unscaledTime += dt;
-            Time.s_realtime += dt;
             Input.BeginFrame();
 
             RunPass(null);
@@ -518,21 +517,9 @@ namespace UnityEngine
             return null;
         }
 
-        internal static GameObject FindGameObject(string _name)
-        {
-            foreach (GameObject go in s_objects)
-            {
-                if (go.name == _name && go.IsLive && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
         // ---- Instantiate: a copy as the engine's serialization makes it ----
 
-        internal static Object Instantiate(Object _original, Transform _parent, bool _worldPositionStays, Vector3? _position, Quaternion? _rotation)
+        internal static Object Instantiate(Object _original, Transform _parent)
         {
             if (_original == null)
             {
@@ -549,10 +536,6 @@ namespace UnityEngine
             {
                 Component dst = (Component)map[src];
                 CopyFields(src, dst, src.GetType(), map);
-                if (src is Behaviour b)
-                {
-                    ((Behaviour)dst).m_enabled = b.m_enabled;
-                }
                 if (src is Animator animator)
                 {
                     // Each animator runs its own copies of the controller's behaviours.
@@ -573,12 +556,7 @@ namespace UnityEngine
                 t.m_parent = _parent;
                 _parent.m_children.Add(t);
             }
-            if (_position.HasValue)
-            {
-                t.position = _position.Value;
-                t.rotation = _rotation.Value;
-            }
-            else if (_parent == null || _worldPositionStays)
+            if (_parent == null)
             {
                 t.position = st.position;
                 t.rotation = st.rotation;

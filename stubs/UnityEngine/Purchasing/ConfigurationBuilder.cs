@@ -29,9 +29,10 @@ namespace UnityEngine.Purchasing
 
         internal List<ProductDefinition> Products { get; } = new List<ProductDefinition>();
 
+        // The type only matters for restoring paid purchases, and none is ever paid here.
         public ConfigurationBuilder AddProduct(string _id, ProductType _type)
         {
-            Products.Add(new ProductDefinition(_id, _type));
+            Products.Add(new ProductDefinition(_id));
             return this;
         }
     }

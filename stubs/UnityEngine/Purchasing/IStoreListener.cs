@@ -17,17 +17,12 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
+    /// <summary>What ProcessPurchase gets; the store here never has a paid purchase to report.</summary>
     public class PurchaseEventArgs
     {
-        public PurchaseEventArgs(Product _purchasedProduct)
-        {
-            purchasedProduct = _purchasedProduct;
-        }
-
         public Product purchasedProduct { get; }
     }
 

@@ -10,14 +10,12 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string _id, ProductType _type)
+        public ProductDefinition(string _id)
         {
             id = _id;
-            type = _type;
         }
 
         public string id { get; }
-        public ProductType type { get; }
     }
 
     public class ProductMetadata
@@ -40,10 +38,8 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        /// <summary>
-        /// Set once the store has a paid purchase of it.
-        /// </summary>
-        public bool hasReceipt { get; internal set; }
+        // No purchase is ever paid here, so no product has a receipt.
+        public bool hasReceipt { get { return false; } }
     }
 
     public class ProductCollection

@@ -1,7 +1,6 @@
 // Billing stand-in for the engine's in-app purchasing (UnityEngine.Purchasing): a store that
-// offers the configured products at the prices the host set, declines every payment (only a
-// test's ApproveNextPurchase lets one through) and restores nothing that was not paid here.
-// Every request is recorded as "store".
+// offers the configured products at the prices the host set, declines every payment and so has
+// nothing to restore. Every request is recorded as "store".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,14 +60,6 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product _product)
             {
-                if (StandInStore.TakeApproval())
-                {
-                    Host.Record("store", "purchase " + _product.definition.id + ": paid");
-                    _product.hasReceipt = true;
-                    m_listener.ProcessPurchase(new PurchaseEventArgs(_product));
-                    return;
-                }
-
                 Host.Record("store", "purchase " + _product.definition.id + ": declined");
                 m_listener.OnPurchaseFailed(_product, PurchaseFailureReason.PaymentDeclined);
             }
@@ -78,33 +69,24 @@ namespace UnityEngine.Purchasing
                 return (T)(object)this;
             }
 
-            /// <summary>
-            /// The restore itself succeeds; what it found shows as receipts on the products.
-            /// </summary>
+            /// <summary>The restore itself succeeds, but nothing was ever paid, so it finds nothing.</summary>
             public void RestoreTransactions(Action<bool> _callback)
             {
-                var restored = products.all.Where(_product => _product.hasReceipt && _product.definition.type == ProductType.NonConsumable).Select(_product => _product.definition.id).ToArray();
-                Host.Record("store", "restore: " + (restored.Length > 0 ? string.Join(", ", restored) : "nothing found"));
+                Host.Record("store", "restore: nothing found");
                 _callback(true);
             }
         }
     }
 
     /// <summary>
-    /// Not the engine's API: what the host and tests set on the store stand-in. Cleared by
+    /// Not the engine's API: what the host sets on the store stand-in. Cleared by
     /// Host.Reset.
     /// </summary>
     public static class StandInStore
     {
-        private static bool s_approveNext;
-
         static StandInStore()
         {
-            Host.Resetting += () =>
-            {
-                Prices.Clear();
-                s_approveNext = false;
-            };
+            Host.Resetting += () => Prices.Clear();
         }
 
         /// <summary>
@@ -116,21 +98,6 @@ namespace UnityEngine.Purchasing
         public static void SetPrice(string _productId, string _localizedPrice)
         {
             Prices[_productId] = _localizedPrice;
-        }
-
-        /// <summary>
-        /// For tests only: the next purchase is paid instead of declined.
-        /// </summary>
-        public static void ApproveNextPurchase()
-        {
-            s_approveNext = true;
-        }
-
-        internal static bool TakeApproval()
-        {
-            var approve = s_approveNext;
-            s_approveNext = false;
-            return approve;
         }
     }
 }
