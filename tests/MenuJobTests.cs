@@ -50,6 +50,9 @@ namespace CannonRun.Tests
             Run("click GameService");
             Assert.False(GameServiceManager.Instance.IsConnected());
 
+            // A menu object pulses on the music's beat.
+            Assert.True(WaitFor(() => panel.BeatPulseObjects.Any(t => t.localScale.x != 1f), 1f));
+
             Player.PersistentData.MaxHeight = 123;
             Run("click Settings", "click SettingsClose");
             screen = Run("click Shop");

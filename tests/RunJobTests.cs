@@ -105,6 +105,7 @@ namespace CannonRun.Tests
             Start();
             UseTestPart(Game.EndlessLevel.LevelPartPrefabs.First(p => p.name == "Rotator"));
             StartRun();
+            Assert.Equal(0.5f, Camera.main.GetComponent<ProCamera2DForwardFocus>().TopFocus);
             var group = Game.EndlessLevel.GetComponentInChildren<Group>();
             float angle = group.transform.eulerAngles.z;
             Run("wait 0.5");
@@ -143,6 +144,7 @@ namespace CannonRun.Tests
             }
             Assert.Equal(3, Game.UIContainer.GetComponentInChildren<InGameHud>().Stars.Count(s => s.activeSelf));
             Assert.Contains("playlist: superfruit playlist", screen);
+            Assert.True(WaitFor(() => Player.Visual.transform.localScale.x != 1f, 1f));
             Run("wait 0.6");
             Assert.All(Game.EndlessLevel.GetComponentsInChildren<Pickup>(), p => Assert.Equal(Pickup.PickupType.SUPERPICKUP, p.Type));
             Shoot();
@@ -213,6 +215,7 @@ namespace CannonRun.Tests
             Run("click GameService", "wait 1");
             Player.PersistentData.LastInterstitial = 2;
             CrashFromTurnCannon();
+            Assert.True(WaitFor(() => Camera.main.transform.position.x != 0f, 0.2f));
             string screen = Run();
             Assert.Equal(Player.SLOW_MOTION, Time.timeScale);
             Assert.Contains("sound: PlaySoundAndForget playerDies", screen);
