@@ -73,6 +73,23 @@ namespace CannonRun.Tests
             Assert.True(WaitFor(() => Player.InCannon || Player.Dying));
         }
 
+        /// <summary>Every part of the run is a copy of the level part of that name.</summary>
+        protected void UseTestPart(string _name)
+        {
+            Player.PersistentData.TutorialPartsPlayed = 6;
+            Game.EndlessLevel.TestLevelPrefab = System.Linq.Enumerable.First(Game.EndlessLevel.LevelPartPrefabs, _p => _p.name == _name);
+        }
+
+        /// <summary>A run on the rotating part: one fruit, then a shot that misses and crashes.</summary>
+        protected void CrashAfterAFruit()
+        {
+            UseTestPart("Rotating");
+            StartRun();
+            Shoot();
+            Run("wait 1", "tap");
+            Assert.True(WaitFor(() => Player.Dying));
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(DataPath))

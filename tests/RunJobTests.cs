@@ -14,16 +14,10 @@ namespace CannonRun.Tests
             return Player.CurrentCannon.transform.parent.name + "/" + Player.CurrentCannon.name;
         }
 
-        /// <summary>Every part of the run is a copy of this prefab, the game's own debug level.</summary>
-        private void UseTestPart(LevelPart _prefab)
-        {
-            Player.PersistentData.TutorialPartsPlayed = 6;
-            Game.EndlessLevel.TestLevelPrefab = _prefab;
-        }
-
         private void CrashFromTurnCannon()
         {
-            UseTestPart(Game.EndlessLevel.TutorialLevelPrefabs[3]);
+            Player.PersistentData.TutorialPartsPlayed = 6;
+            Game.EndlessLevel.TestLevelPrefab = Game.EndlessLevel.TutorialLevelPrefabs[3];
             StartRun();
             Shoot();
             Run("down", "wait 0.5", "up");
@@ -103,7 +97,7 @@ namespace CannonRun.Tests
         public void MovingCannonsAndRotatorGroupsMove()
         {
             Start();
-            UseTestPart(Game.EndlessLevel.LevelPartPrefabs.First(p => p.name == "Rotator"));
+            UseTestPart("Rotator");
             StartRun();
             Assert.Equal(0.5f, Camera.main.GetComponent<ProCamera2DForwardFocus>().TopFocus);
             var group = Game.EndlessLevel.GetComponentInChildren<Group>();
@@ -112,7 +106,7 @@ namespace CannonRun.Tests
             Assert.NotEqual(angle, group.transform.eulerAngles.z);
 
             Start();
-            UseTestPart(Game.EndlessLevel.LevelPartPrefabs.First(p => p.name == "Moving"));
+            UseTestPart("Moving");
             StartRun();
             Shoot();
             float x = Player.CurrentCannon.transform.position.x;
@@ -125,7 +119,7 @@ namespace CannonRun.Tests
         public void PickupsFillBottlesAndQuickLandingsBuildStarsAndSuperPickups()
         {
             Start();
-            UseTestPart(Game.EndlessLevel.LevelPartPrefabs.First(p => p.name == "Straight"));
+            UseTestPart("Straight");
             Game.EndlessLevel.AimProbablity = 0f;
             StartRun();
             var pickup = Player.CurrentCannon.transform.parent.GetComponentInChildren<Pickup>();
@@ -162,7 +156,7 @@ namespace CannonRun.Tests
         public void AnAimPickupTurnsOnTheAimHelper()
         {
             Start();
-            UseTestPart(Game.EndlessLevel.LevelPartPrefabs.First(p => p.name == "Straight"));
+            UseTestPart("Straight");
             Game.EndlessLevel.AimProbablity = 1f;
             StartRun();
             Assert.Equal(Pickup.PickupType.AIM, Player.CurrentCannon.transform.parent.GetComponentInChildren<Pickup>().Type);
@@ -234,7 +228,7 @@ namespace CannonRun.Tests
         public void HittingAnEnemyCrashesAndPlaysItsHitAnimation()
         {
             Start();
-            UseTestPart(Game.EndlessLevel.LevelPartPrefabs.First(p => p.name == "Enemy"));
+            UseTestPart("Enemy");
             StartRun();
             var enemy = Player.CurrentCannon.transform.parent.GetComponentInChildren<Obstacle>();
             float last = enemy.transform.localPosition.x;
@@ -287,14 +281,9 @@ namespace CannonRun.Tests
         {
             Start();
             Player.PersistentData.Juice = 19;
-            UseTestPart(Game.EndlessLevel.LevelPartPrefabs.First(p => p.name == "Rotating"));
-            StartRun();
-            Shoot();
+            CrashAfterAFruit();
             int juice = Player.NumBottles;
             Assert.True(juice > 0);
-            // The rotating cannon has turned away from the next one: the shot misses.
-            Run("wait 1", "tap");
-            Assert.True(WaitFor(() => Player.Dying));
             int meters = (int)(float)Player.MaxHeight;
             string screen = Run("wait 2.3", "click DieGiveUp", "wait 0.1");
             Assert.Contains("[ResultMenu]", screen);

@@ -10,17 +10,6 @@ namespace CannonRun.Tests
     /// <summary>Jobs 11 to 18: shop, ads, achievements, leaderboards, saves, debug save tools, extra heart, rating.</summary>
     public class ServiceJobTests : GameTest
     {
-        /// <summary>A run on the rotating part: one fruit, then a shot that misses and crashes.</summary>
-        private void CrashAfterAFruit()
-        {
-            Player.PersistentData.TutorialPartsPlayed = 6;
-            Game.EndlessLevel.TestLevelPrefab = Game.EndlessLevel.LevelPartPrefabs.First(p => p.name == "Rotating");
-            StartRun();
-            Shoot();
-            Run("wait 1", "tap");
-            Assert.True(WaitFor(() => Player.Dying));
-        }
-
         [Fact]
         public void TheShopShowsPricesAndTheStoreAnswersUnpaid()
         {

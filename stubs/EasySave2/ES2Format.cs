@@ -91,17 +91,9 @@ internal static class ES2Format
     {
         var entries = new List<Entry>();
 
-        if (_bytes == null || _bytes.Length < MAGIC.Length)
+        if (_bytes == null || !_bytes.AsSpan().StartsWith(MAGIC))
         {
             throw new FormatException("ES2: the data is not a save in this format");
-        }
-
-        for (int i = 0; i < MAGIC.Length; i++)
-        {
-            if (_bytes[i] != MAGIC[i])
-            {
-                throw new FormatException("ES2: the data is not a save in this format");
-            }
         }
 
         var reader = new BinaryReader(new MemoryStream(_bytes, MAGIC.Length, _bytes.Length - MAGIC.Length));

@@ -6,24 +6,7 @@ using UnityEngine;
 
 public class GoogleAnalyticsV4
 {
-    private static GoogleAnalyticsV4 s_instance;
-
-    static GoogleAnalyticsV4()
-    {
-        Host.Resetting += OnResetting;
-    }
-
-    public static GoogleAnalyticsV4 instance
-    {
-        get
-        {
-            if (s_instance == null)
-            {
-                s_instance = new GoogleAnalyticsV4();
-            }
-            return s_instance;
-        }
-    }
+    public static GoogleAnalyticsV4 instance { get; } = new GoogleAnalyticsV4();
 
     /// <summary>Seconds between sends of the queued hits; recorded only, as nothing is sent.</summary>
     public int dispatchPeriod
@@ -52,8 +35,4 @@ public class GoogleAnalyticsV4
             + _value.ToString(CultureInfo.InvariantCulture));
     }
 
-    private static void OnResetting()
-    {
-        s_instance = null;
-    }
 }

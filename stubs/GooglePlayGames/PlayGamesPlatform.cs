@@ -15,8 +15,6 @@ namespace GooglePlayGames
     public class PlayGamesPlatform : ISocialPlatform
     {
         private static PlayGamesPlatform s_instance;
-        private static readonly List<KeyValuePair<int, Action>> s_pending = new List<KeyValuePair<int, Action>>();
-        private static PlayGamesUpdater s_updater;
 
         private readonly PlayGamesLocalUser m_localUser;
         private readonly SavedGameClient m_savedGame;
@@ -157,7 +155,7 @@ namespace GooglePlayGames
         {
             Host.Record("service", "Authenticate");
             // The consent screen and server answer come back on a later frame.
-            Later(1, () =>
+            World.Later(1, () =>
             {
                 if (Application.internetReachability != NetworkReachability.NotReachable)
                 {
@@ -167,37 +165,10 @@ namespace GooglePlayGames
             });
         }
 
-        /// <summary>Runs the answers that are due; called by the hidden updater each frame.</summary>
-        internal static void Step()
-        {
-            foreach (KeyValuePair<int, Action> pending in s_pending.ToArray())
-            {
-                if (pending.Key <= Time.frameCount)
-                {
-                    s_pending.Remove(pending);
-                    pending.Value();
-                }
-            }
-        }
-
-        private static void Later(int _frames, Action _action)
-        {
-            // The updater lives in the world; a reset world no longer has it.
-            if (s_updater == null)
-            {
-                GameObject go = new GameObject("[PlayGames]");
-                go.hideFlags = HideFlags.HideInHierarchy;
-                s_updater = go.AddComponent<PlayGamesUpdater>();
-            }
-            s_pending.Add(new KeyValuePair<int, Action>(Time.frameCount + _frames, _action));
-        }
-
         private static void OnResetting()
         {
             // Sign-in is per run; what the server stored stays in its folder.
             s_instance = null;
-            s_pending.Clear();
-            s_updater = null;
         }
 
         private sealed class PlayGamesLocalUser : ILocalUser
@@ -231,12 +202,4 @@ namespace GooglePlayGames
         public double percentCompleted { get; }
     }
 
-    /// <summary>Hidden object that lets the platform answer sign-ins in the engine's frame loop.</summary>
-    internal sealed class PlayGamesUpdater : MonoBehaviour
-    {
-        private void Update()
-        {
-            PlayGamesPlatform.Step();
-        }
-    }
 }

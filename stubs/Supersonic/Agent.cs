@@ -12,8 +12,6 @@ namespace Supersonic
         // Frames between a call and its first event, and between the events of one ad.
         private const int EVENT_FRAMES = 3;
 
-        private static readonly List<KeyValuePair<int, Action>> s_pending = new List<KeyValuePair<int, Action>>();
-        private static SupersonicUpdater s_updater;
         private static bool s_rewardedVideoInitialised;
         private static bool s_interstitialReady;
 
@@ -100,47 +98,16 @@ namespace Supersonic
             Later(2 * EVENT_FRAMES, SupersonicEvents.InterstitialClose);
         }
 
-        /// <summary>Runs the events that are due; called by the hidden updater each frame.</summary>
-        internal static void Step()
-        {
-            // Events raised now may queue more; those wait for their own frame.
-            foreach (KeyValuePair<int, Action> pending in s_pending.ToArray())
-            {
-                if (pending.Key <= Time.frameCount)
-                {
-                    s_pending.Remove(pending);
-                    pending.Value();
-                }
-            }
-        }
-
         private static void Later(int _frames, Action _action)
         {
-            // The updater lives in the world; a reset world no longer has it.
-            if (s_updater == null)
-            {
-                GameObject go = new GameObject("[Supersonic]");
-                go.hideFlags = HideFlags.HideInHierarchy;
-                s_updater = go.AddComponent<SupersonicUpdater>();
-            }
-            s_pending.Add(new KeyValuePair<int, Action>(Time.frameCount + _frames, _action));
+            World.Later(_frames, _action);
         }
 
         private static void OnResetting()
         {
-            s_pending.Clear();
-            s_updater = null;
             s_rewardedVideoInitialised = false;
             s_interstitialReady = false;
         }
     }
 
-    /// <summary>Hidden object that lets the agent raise its events in the engine's frame loop.</summary>
-    internal sealed class SupersonicUpdater : MonoBehaviour
-    {
-        private void Update()
-        {
-            Agent.Step();
-        }
-    }
 }

@@ -106,24 +106,14 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool _includeInactive)
+        public T GetComponentInChildren<T>(bool _includeInactive = false)
         {
             List<T> found = new List<T>();
             CollectInChildren(found, _includeInactive, true);
             return found.Count > 0 ? found[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool _includeInactive)
+        public T[] GetComponentsInChildren<T>(bool _includeInactive = false)
         {
             List<T> found = new List<T>();
             CollectInChildren(found, _includeInactive, false);

@@ -69,13 +69,6 @@ namespace UnityEngine
             s_pendingUp = false;
         }
 
-        internal static void EndFrame()
-        {
-            s_down = false;
-            s_up = false;
-            s_keysUp.Clear();
-        }
-
         internal static void Reset()
         {
             s_pendingKeysUp.Clear();

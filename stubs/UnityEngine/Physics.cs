@@ -163,7 +163,7 @@ namespace UnityEngine
         }
     }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool isTrigger;
 
@@ -186,12 +186,8 @@ namespace UnityEngine
             }
         }
 
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-
-        internal virtual bool Overlaps(Collider _other)
-        {
-            return bounds.Intersects(_other.bounds);
-        }
+        // Only a sphere (the player's) ever moves into others.
+        internal abstract bool Overlaps(Collider _other);
     }
 
     // Centred on its object: the scene sets no centre offset.
@@ -210,8 +206,6 @@ namespace UnityEngine
             }
         }
 
-        public override Bounds bounds { get { return new Bounds(WorldCenter, Vector3.one * (WorldRadius * 2f)); } }
-
         internal override bool Overlaps(Collider _other)
         {
             if (_other is SphereCollider sphere)
@@ -219,11 +213,7 @@ namespace UnityEngine
                 float reach = WorldRadius + sphere.WorldRadius;
                 return (WorldCenter - sphere.WorldCenter).sqrMagnitude <= reach * reach;
             }
-            if (_other is BoxCollider box)
-            {
-                return box.Overlaps(this);
-            }
-            return base.Overlaps(_other);
+            return ((BoxCollider)_other).Overlaps(this);
         }
     }
 
@@ -242,7 +232,7 @@ namespace UnityEngine
         }
 
         // The axis-aligned box around the turned box.
-        public override Bounds bounds
+        public Bounds bounds
         {
             get
             {
@@ -269,7 +259,7 @@ namespace UnityEngine
                 float radius = sphere.WorldRadius;
                 return (local - nearest).sqrMagnitude <= radius * radius;
             }
-            return base.Overlaps(_other);
+            return false;
         }
     }
 

@@ -24,7 +24,6 @@ namespace UnityEngine
         public static void SetInt(string _key, int _value)
         {
             s_values[_key] = _value;
-            Save();
         }
 
         public static string GetString(string _key)
@@ -35,7 +34,6 @@ namespace UnityEngine
         public static void SetString(string _key, string _value)
         {
             s_values[_key] = _value;
-            Save();
         }
 
         public static bool HasKey(string _key) { return s_values.ContainsKey(_key); }
@@ -43,7 +41,6 @@ namespace UnityEngine
         public static void DeleteKey(string _key)
         {
             s_values.Remove(_key);
-            Save();
         }
 
         public static void Save()

@@ -67,14 +67,6 @@ namespace UnityEngine
             extents = _size * 0.5f;
         }
 
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
-
-        public bool Intersects(Bounds _other)
-        {
-            Vector3 aMin = min, aMax = max, bMin = _other.min, bMax = _other.max;
-            return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
-        }
     }
 
     public struct Plane

@@ -21,6 +21,8 @@ namespace UnityEngine
         private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
         private static readonly List<GameObject> s_sceneObjects = new List<GameObject>();
+        // Stand-in answers due at a frame (ads, game service), run after the Update pass.
+        private static readonly List<KeyValuePair<int, Action>> s_later = new List<KeyValuePair<int, Action>>();
         private static readonly Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
         private static readonly Dictionary<Type, List<FieldInfo>> s_copiedFields = new Dictionary<Type, List<FieldInfo>>();
         private static bool s_sceneLoading;
@@ -42,6 +44,7 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_destroys.Clear();
             s_sceneObjects.Clear();
+            s_later.Clear();
             s_sceneLoading = false;
             s_fixedAccumulator = 0f;
         }
@@ -285,11 +288,11 @@ namespace UnityEngine
                 Time.s_inFixedStep = false;
             }
             RunPass("Update");
+            RunLater();
             RunCoroutines();
             Animator.UpdateAll(Time.s_deltaTime);
             RunPass("LateUpdate");
             RunDestroys();
-            Input.EndFrame();
         }
 
         // Start for scripts not yet started, then the message to every enabled script that has it.
@@ -312,6 +315,24 @@ namespace UnityEngine
                     {
                         Send(mb, _message);
                     }
+                }
+            }
+        }
+
+        internal static void Later(int _frames, Action _action)
+        {
+            s_later.Add(new KeyValuePair<int, Action>(Time.s_frameCount + _frames, _action));
+        }
+
+        // Actions queued by the ones run now wait for their own frame.
+        private static void RunLater()
+        {
+            foreach (KeyValuePair<int, Action> pending in s_later.ToArray())
+            {
+                if (pending.Key <= Time.s_frameCount)
+                {
+                    s_later.Remove(pending);
+                    pending.Value();
                 }
             }
         }

@@ -94,7 +94,8 @@ namespace CannonRun.Tests.Rules
             Assert.Equal(1, m_fsm.GetState());
             m_fsm.SetState(FSM.LAST_STATE);
             Assert.Equal(0, m_fsm.GetState());
-            // Nothing left to return to.
+            // Nothing left to return to, however often it is asked.
+            m_fsm.SetState(FSM.LAST_STATE);
             m_fsm.SetState(FSM.LAST_STATE);
             Assert.Equal(0, m_fsm.GetState());
         }

@@ -11,18 +11,8 @@ using Xunit;
 namespace CannonRun.Tests.Rules
 {
     /// <summary>Jobs 22 to 24: Grid2D, MarkovNameGenerator and Tile.</summary>
-    public class LibraryTests : IDisposable
+    public class LibraryTests : GameTest
     {
-        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "cannonrun-test-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
-        {
-            if (Directory.Exists(m_dataPath))
-            {
-                Directory.Delete(m_dataPath, true);
-            }
-        }
-
         [Fact]
         public void GridConvertsBetweenGridAndWorld()
         {
@@ -69,7 +59,7 @@ namespace CannonRun.Tests.Rules
         [Fact]
         public void TileInitPlacesAndSpritesAndSaveLoadRoundTrips()
         {
-            Host.Reset(m_dataPath);
+            Host.Reset(DataPath);
             var sprites = new[] { new Sprite { name = "ground_3" }, new Sprite { name = "ground_5" } };
             new GameObject("SpriteManager").AddComponent<SpriteManager>().Sprites = sprites;
             Tile tile = NewTile();

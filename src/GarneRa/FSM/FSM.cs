@@ -354,20 +354,17 @@ namespace GarneRa.FSM
         /// </summary>
         private void PopToLastState()
         {
-            // remove entry if state has been stacked!
-            if (((FSMState)m_states[m_currentState]).Stack)
-            {
-                // If the current state is stacked, entering it pushed an entry. That entry is
-                // discarded first, so the next one becomes the return target.
-                m_stateStack.RemoveAt(0);
-            }
-
-            // With an empty stack the call is logged and the state stays unchanged.
-            if (m_stateStack.Count <= 0)
+            // If the current state is stacked, entering it pushed an entry on top, which is no
+            // state to return to. With nothing below it the call is logged and the state stays
+            // unchanged; otherwise that entry is discarded first.
+            int ownEntry = m_stateStack.Count > 0 && ((FSMState)m_states[m_currentState]).Stack ? 1 : 0;
+            if (m_stateStack.Count <= ownEntry)
             {
                 Debug.Log("The state stack is empty. Cannot go back to any state");
                 return;
             }
+
+            m_stateStack.RemoveRange(0, ownEntry);
 
             // get top most entry:
             var lastState = (int)m_stateStack[0];
