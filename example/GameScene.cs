@@ -78,7 +78,7 @@ namespace Example
         {
             var go = Obj("Player", null);
             Add<Rigidbody>(go);
-            Add<SphereCollider>(go).radius = 0.5f;
+            Add<SphereCollider>(go);
             var player = Add<Player>(go);
             Add<PlayerControl>(go);
 
@@ -185,7 +185,7 @@ namespace Example
             var ui = root.transform;
 
             MainMenu(ui);
-            var hud = InGameHud(ui);
+            InGameHud(ui);
             Pause(ui);
             Settings(ui);
             Feedback(ui);
@@ -243,7 +243,7 @@ namespace Example
             panel.BeatPulseObjects = Transforms(play.gameObject, panel.ScoreText.gameObject);
         }
 
-        private static InGameHud InGameHud(Transform _ui)
+        private static void InGameHud(Transform _ui)
         {
             var go = Element("InGameHud", _ui);
             var hud = Add<InGameHud>(go);
@@ -268,7 +268,6 @@ namespace Example
                 UIManager.ShowUiElement("GetExtraHeart");
                 UIManager.SendGameEvent("OpenExtraHeartMenu");
             });
-            return hud;
         }
 
         private static void Pause(Transform _ui)

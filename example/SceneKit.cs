@@ -112,7 +112,7 @@ namespace Example
             var animator = _go.AddComponent<Animator>();
             if (_stateChange)
             {
-                animator.AddBehaviour(ScriptableBehaviour<CannonRun.AnimationStateChange>());
+                animator.AddBehaviour(new CannonRun.AnimationStateChange());
             }
             return animator;
         }
@@ -125,11 +125,6 @@ namespace Example
                 transforms[i] = _objects[i].transform;
             }
             return transforms;
-        }
-
-        private static T ScriptableBehaviour<T>() where T : StateMachineBehaviour, new()
-        {
-            return new T();
         }
     }
 }

@@ -69,7 +69,7 @@ namespace UnityEngine
             Resources.Register(_path, _asset);
         }
 
-        /// <summary>One frame: fixed steps, Start, Update, coroutines, animators, LateUpdate, destroys.</summary>
+        /// <summary>One frame: Start, fixed steps, Update, coroutines, animators, LateUpdate, destroys.</summary>
         public static void RunFrame(float _deltaTime)
         {
             World.RunFrame(_deltaTime);

@@ -1,5 +1,5 @@
 // Stand-in for the engine's PlayerPrefs (UnityEngine): key/value pairs kept in a text file under
-// Application.persistentDataPath ("key\ttype\tvalue" lines), loaded by Host.Reset, written on each set.
+// Application.persistentDataPath ("key\ttype\tvalue" lines), loaded by Host.Reset, written by Save.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -56,6 +56,7 @@ namespace UnityEngine
                 string value = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
                 text.Append(Escape(pair.Key)).Append('\t').Append(type).Append('\t').Append(Escape(value)).Append('\n');
             }
+            // Player.ResetSave deletes the data folder; prefs are kept apart from it on a device.
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, text.ToString());
         }

@@ -5,7 +5,7 @@ namespace GarneRa.utility
 {
     /// <summary>
     /// Game maths. Inside GarneRa.utility this class hides System.Math, so the few System.Math
-    /// members used here (Sqrt, Cos, PI) are passed through.
+    /// members Grid2D uses (Sqrt, Cos, PI) are passed through.
     /// </summary>
     public static class Math
     {
