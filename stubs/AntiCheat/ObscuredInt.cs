@@ -51,9 +51,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return new ObscuredInt(_value.Value - 1);
         }
 
-
-
-
         public override string ToString()
         {
             return Value.ToString();

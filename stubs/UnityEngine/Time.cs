@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float deltaTime { get { return s_inFixedStep ? fixedDeltaTime : s_deltaTime; } }
         public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
         public static float unscaledTime { get { return s_unscaledTime; } }
-        public static int frameCount { get { return s_frameCount; } }
 
         internal static void Reset()
         {

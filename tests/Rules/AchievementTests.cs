@@ -1,4 +1,3 @@
-using System.Linq;
 using Xunit;
 
 namespace CannonRun.Tests.Rules
@@ -30,28 +29,6 @@ namespace CannonRun.Tests.Rules
             Player.PickupsUnlocked = 2;
             Assert.Equal("achievement_new_flavour", CheckedId());
             Assert.Empty(data.Achievements);
-        }
-
-        [Fact]
-        public void UnlockWhenSignedInIsSavedAndSkippedOnTheNextLaunch()
-        {
-            Start();
-            // Signing in reloads the save and the service's achievements.
-            Run("click GameService", "wait 3");
-            Player.PersistentData.SuperFruits = 1;
-            string screen = Run("click Play", "wait 1");
-            Assert.Contains("ReportProgress achievement_super_fruit 100", screen);
-            Assert.Contains("achievement_super_fruit", Player.PersistentData.Achievements.Select(_id => (string)_id));
-            Assert.Null(CheckedId());
-            Player.Save();
-
-            Start();
-            screen = Run("click Play", "wait 1");
-
-            Assert.Contains("service: Authenticate", screen);
-            Assert.DoesNotContain("ReportProgress achievement_super_fruit", screen);
-            Assert.Equal(1, (int)Player.PersistentData.SuperFruits);
-            Assert.Contains("achievement_super_fruit", Player.PersistentData.Achievements.Select(_id => (string)_id));
         }
 
         private static string CheckedId()

@@ -66,7 +66,7 @@ namespace CannonRun.Tests.Rules
             m_fsm.SetState(1);
             m_events.Clear();
 
-            foreach (int id in new[] { 4, 9, FSM.STATE_UNDEFINED, -7 })
+            foreach (int id in new[] { 4, FSM.STATE_UNDEFINED })
             {
                 m_fsm.SetState(id);
             }

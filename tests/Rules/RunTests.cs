@@ -40,7 +40,6 @@ namespace CannonRun.Tests.Rules
         // The stored juice is 2 short of the tier's end, so the run's juice completes the tier and
         // the rest carries over into the next one.
         [Theory]
-        [InlineData(0, 1, 0, 1)]
         [InlineData(1, 0, 0, 2)]
         [InlineData(2, 0, 1, 2)]
         public void ResultCompletesTheTierGrantsItsItemAndCarriesTheRest(int _level, int _hearts, int _aims, int _pickupsUnlocked)

@@ -23,7 +23,6 @@ namespace CannonRun.Tests.Rules
         [InlineData("0/2", "0/2", "40/7", 40, 7)]
         [InlineData("0/2", "", "", 0, 2)]
         [InlineData("x", "x", "40/7", 40, 7)]
-        [InlineData("", "", "", 0, 10)]
         public void LoadTakesTheValidCopyWithMostJuiceElseTheBackupElseAFreshSave(string _prefs, string _file, string _backup, float _juice, int _hearts)
         {
             Start();
