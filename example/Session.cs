@@ -68,6 +68,8 @@ namespace Example
                     return string.Empty;
                 case "click":
                     return Click(argument);
+                case "type":
+                    return Type(argument);
                 case "pause":
                 case "resume":
                     Host.SendApplicationPause(words[0] == "pause");
@@ -108,6 +110,22 @@ namespace Example
             button.onClick.Invoke();
             Frame();
             return string.Empty;
+        }
+
+        /// <summary>Puts the text into the visible input field, as a user's typing does.</summary>
+        private static string Type(string _text)
+        {
+            foreach (Transform panel in Game.Instance.UIContainer.transform)
+            {
+                TMP_InputField field = panel.GetComponentInChildren<TMP_InputField>();
+                if (field != null)
+                {
+                    field.text = _text;
+                    Frame();
+                    return string.Empty;
+                }
+            }
+            return "no visible input field\n";
         }
 
         public string Screen()

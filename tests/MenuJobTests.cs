@@ -101,7 +101,17 @@ namespace CannonRun.Tests
             Assert.Contains("[MainMenu]", screen);
             Assert.False(DoozyUI.UIManager.gamePaused);
 
+            // Back on a finished result goes to the main menu at normal speed, the result all gone.
+            CrashAfterAFruit();
+            Run("wait 2.3", "click DieGiveUp", "click ResultSpeedUp", "wait 3");
+            screen = Run("key Escape");
+            Assert.Equal(Game.STATE_MAIN_MENU, Game.GameFsm.GetState());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.DoesNotContain("[Result", screen);
+
             Run("click Settings", "key Escape");
+            Assert.Equal(Game.STATE_MAIN_MENU, Game.GameFsm.GetState());
+            Run("click Feedback", "key Escape");
             Assert.Equal(Game.STATE_MAIN_MENU, Game.GameFsm.GetState());
             Run("key Escape");
             Assert.True(Host.QuitRequested);
@@ -122,8 +132,7 @@ namespace CannonRun.Tests
             Start();
             Run("click Feedback");
             Assert.Equal(Game.STATE_FEEDBACK, Game.GameFsm.GetState());
-            Object.FindObjectOfType<FeedbackPanel>().TextInput.text = "more cannons";
-            string screen = Run("click FeedbackSend", "click FeedbackSendWithoutText");
+            string screen = Run("type more cannons", "click FeedbackSend", "click FeedbackSendWithoutText");
             string[] urls = screen.Split('\n').Where(l => l.Contains("url: mailto:feedback@studio.example?subject=")).ToArray();
             Assert.Equal(2, urls.Length);
             Assert.EndsWith("&body=more%20cannons", urls[0]);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Com.LuisPedroFonseca.ProCamera2D;
 using DoozyUI;
@@ -197,9 +198,24 @@ namespace CannonRun.Tests
 
             // Progress is saved: a new run starts at the first unplayed tutorial part.
             Start();
-            Run("click Play", "wait 0.1");
+            StartRun();
             var tutorial = Game.EndlessLevel.GetComponentsInChildren<LevelPart>().Where(p => p.IsTutorial);
             Assert.Equal(4, Assert.Single(tutorial).TutorialIndex);
+
+            // Parts that fell below are drawn again: the climb, each shot fired once the cannon points
+            // up, goes on into one with its pickups.
+            Run("wait 0.1", "click TutorialOk");
+            var dropped = new HashSet<LevelPart>();
+            LevelPart reused = null;
+            for (int shot = 0; shot < 30 && reused == null; shot++)
+            {
+                WaitFor(() => !Player.InCannon || Player.CurrentCannon.transform.up.y > 0.998f);
+                Shoot();
+                dropped.UnionWith(Game.EndlessLevel.GetComponentsInChildren<LevelPart>(true).Where(p => !p.gameObject.activeSelf));
+                LevelPart part = Game.EndlessLevel.CurrentLevelPart;
+                reused = dropped.Contains(part) && part.GetComponentInChildren<Pickup>() != null ? part : null;
+            }
+            Assert.NotNull(reused);
         }
 
         [Fact]
@@ -303,6 +319,12 @@ namespace CannonRun.Tests
             Run("click ResultDouble");
             Assert.True(WaitFor(() => (float)Player.PersistentData.Juice == 19 + 2 * juice, 6f));
             Assert.Contains("[MainMenu]", Run("click ResultContinue"));
+
+            // The next result offers its buttons again.
+            CrashAfterAFruit();
+            screen = Run("wait 2.3", "click DieGiveUp", "click ResultSpeedUp", "wait 3");
+            Assert.Contains("[ContinueSmall] buttons: ResultContinueSmall", screen);
+            Assert.Contains("[ShowRewardedAd] buttons: ResultDouble", screen);
         }
     }
 }

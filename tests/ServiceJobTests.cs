@@ -179,6 +179,17 @@ namespace CannonRun.Tests
             Assert.Equal(10, (int)Player.PersistentData.Hearts);
             Start();
             Assert.Equal(10, (int)Player.PersistentData.Hearts);
+
+            // Loading the copy with juice backs it up. Only that backup file is corrupted: with the
+            // other copies deleted, nothing valid is left.
+            Player.PersistentData.Hearts = 15;
+            Player.PersistentData.Juice = 5;
+            Player.Save();
+            Start();
+            Assert.Equal(15, (int)Player.PersistentData.Hearts);
+            Run("click SaveTools", "click SaveCorruptBackupFile", "click SaveDeleteBackupPrefs", "click SaveDeletePrefs", "click SaveDeleteFile");
+            Start();
+            Assert.Equal(10, (int)Player.PersistentData.Hearts);
         }
 
         [Fact]

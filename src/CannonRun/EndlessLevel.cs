@@ -219,8 +219,8 @@ namespace CannonRun
                 }
 
                 m_activeLevelParts.Add(randomIndex);
-                levelPart.Reset();
                 levelPart.gameObject.SetActive(true);
+                levelPart.Reset();
                 levelPart.transform.localPosition = m_currentPos;
                 UpdatePickups(levelPart);
                 // The next part starts above this one plus a fixed gap of LEVEL_PART_OFFSET.
@@ -265,7 +265,7 @@ namespace CannonRun
         }
 
         /// <summary>
-        /// Difficulty ceiling is one past the first threshold reached by either height or juice
+        /// Difficulty ceiling is one past the highest threshold reached by either height or juice
         /// level; the draw then picks any difficulty from 0 up to it.
         /// </summary>
         private int GetRandomLevelPartIndex()
@@ -277,7 +277,6 @@ namespace CannonRun
                 if (m_currentPos.y >= HeightLevels[i] || juiceLevel >= JuiceLevels[i])
                 {
                     index = i + 1;
-                    break;
                 }
             }
             // If difficulty 0 has fewer than four prefabs it cannot fill all active slots alone,

@@ -289,6 +289,7 @@ namespace CannonRun
 				case Game.STATE_FEEDBACK:
 					UIManager.HideUiElement("FeedbackMenu");
 					UIManager.ShowUiElement("MainMenu");
+					UIManager.SendGameEvent("MainMenu");
 					break;
 
 				case Game.STATE_RESULT:
@@ -299,6 +300,7 @@ namespace CannonRun
 					UIManager.HideUiElement("Continue");
 					UIManager.HideUiElement("ContinueSmall");
 					UIManager.HideUiElement("ShowRewardedAd");
+					UIManager.HideUiElement("ResultMenuTopBar");
 					UIManager.ShowUiElement("MainMenu");
 					UIManager.SendGameEvent("MainMenu");
 					break;

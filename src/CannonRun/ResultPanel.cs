@@ -94,6 +94,8 @@ namespace CannonRun
             m_counting = true;
             m_doubled = false;
             m_speedUpAll = false;
+            ButtonContinueSmall.gameObject.SetActive(true);
+            ButtonDouble.gameObject.SetActive(true);
 
             Player player = Game.Instance.Player;
             
@@ -127,7 +129,10 @@ namespace CannonRun
         /// </summary>
         public void SpeedUpAll()
         {
-            UnityEngine.Time.timeScale = 25;
+            if (m_counting)
+            {
+                UnityEngine.Time.timeScale = 25;
+            }
 
             MasterAudio.StopAllOfSound("pouringJuice");
 

@@ -327,14 +327,13 @@ namespace CannonRun
         }
 
         /// <summary>
-        /// Same as SaveWithTags, but always writes SAVE_GAME_FILE, whatever file name the caller
-        /// asked for.
+        /// Same as SaveWithTags, but writes the player data corrupted.
         /// </summary>
-        private bool SaveWithTagsCorrupted(PersistentPlayerData _data, ES2Settings _settings, ref ES2Writer _writer, bool _corruptStars)
+        private bool SaveWithTagsCorrupted(PersistentPlayerData _data, string _fileName, ES2Settings _settings, ref ES2Writer _writer, bool _corruptStars)
         {
             try
             {
-                _writer = ES2Writer.Create(SAVE_GAME_FILE, _settings);
+                _writer = ES2Writer.Create(_fileName, _settings);
 
                 bool success;
                 DateTime now = DateTime.UtcNow;
@@ -650,13 +649,13 @@ namespace CannonRun
             }
             if (message != "cloud")
             {
-                SaveWithTagsCorrupted(_data, settings, ref m_es2Writer, _corruptStars);
+                SaveWithTagsCorrupted(_data, _fileName, settings, ref m_es2Writer, _corruptStars);
                 m_es2Writer.Dispose();
                 m_es2Writer = null;
             }
             else
             {
-                SaveWithTagsCorrupted(_data, settings, ref m_es2Writer, _corruptStars);
+                SaveWithTagsCorrupted(_data, _fileName, settings, ref m_es2Writer, _corruptStars);
                 m_savedGameInterface.SaveGame(_fileName, CloudDataSaveCorrupted, m_es2Writer.stream.ReadAllBytes(), _data.Juice);
             }
             

@@ -92,8 +92,6 @@ namespace CannonRun
                 SaveGameManager.Instance.SaveCorrupted(data, SaveGameManager.BACKUP_SAVE_GAME_FILE, SaveGameManager.PREFS_DATA, true);
                 break;
             case BUTTON_CRR_BK_FILE:
-                // The corrupted save always goes to SAVE_GAME_FILE, so this writes the main file
-                // entry and not the backup.
                 SaveGameManager.Instance.SaveCorrupted(data, SaveGameManager.BACKUP_SAVE_GAME_FILE, SaveGameManager.FILE_DATA, true);
                 break;
             case BUTTON_CRR_CLOUD:

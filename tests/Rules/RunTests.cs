@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CannonRun.Tests.Rules
 {
-    /// <summary>Respawn costs and the result screen's juice tiers, reached by play.</summary>
+    /// <summary>Respawn costs, the difficulty of the parts drawn and the result screen's juice tiers, reached by play.</summary>
     public class RunTests : PlayTest
     {
         [Fact]
@@ -35,6 +35,23 @@ namespace CannonRun.Tests.Rules
                 Assert.True(costs[i] > costs[i - 1], string.Join(",", costs));
             }
             Assert.All(costs.Skip(top), _cost => Assert.Equal(16, _cost));
+        }
+
+        [Fact]
+        public void PartsAreDrawnUpToOnePastTheHighestThresholdReached()
+        {
+            Start();
+            Player.PersistentData.TutorialPartsPlayed = 5;
+            // Juice tier 10 reaches the first two thresholds, 5 and 10.
+            Player.PersistentData.JuiceLevel = 10;
+            var difficulties = new List<int>();
+            for (int i = 0; i < 3; i++)
+            {
+                Run("click Play", "wait 0.1");
+                difficulties.AddRange(Game.EndlessLevel.GetComponentsInChildren<LevelPart>().Select(_part => _part.Difficulty));
+                Run("click Pause", "click PauseMainMenu");
+            }
+            Assert.Equal(2, difficulties.Max());
         }
 
         // The stored juice is 2 short of the tier's end, so the run's juice completes the tier and
