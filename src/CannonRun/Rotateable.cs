@@ -91,8 +91,7 @@ namespace CannonRun
             else
             {
                 m_rotation.z = RotateTo;
-                // ROTATE_TO covers the way there and back, so each half keeps RotateTime.
-                duration *= 2f;
+                // Each Yoyo loop is one half, there or back, so each half keeps RotateTime.
                 loopType = LoopType.Yoyo;
             }
 
@@ -123,10 +122,11 @@ namespace CannonRun
                 {
                     // Steps for one full turn, e.g. 360 / 45 = 8.
                     numSteps = (int)(360 / RotationStep);
+                    m_rotation.z = m_startRotation.z - 359f;
                 }
                 else
                 {
-                    m_rotation.z = m_startRotation.z + 359f;
+                    m_rotation.z = m_startRotation.z - 359f;
                 }
             }
             else if (RotateDirection == RotateDirectionType.ENDLESS_LEFT)
@@ -138,7 +138,7 @@ namespace CannonRun
                 }
                 else
                 {
-                    m_rotation.z = m_startRotation.z - 359f;
+                    m_rotation.z = m_startRotation.z + 359f;
                 }
             }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 namespace CannonRun.Tests.Rules
@@ -82,6 +83,34 @@ namespace CannonRun.Tests.Rules
             Assert.Equal(_aims, (int)data.AimHelper);
             Assert.Equal(_pickupsUnlocked, Player.PickupsUnlocked);
             Assert.Equal(-0.5f * (collected - 2) / Player.JuiceDataList[_level + 1].ValueNeeded, meter.y, 4);
+        }
+
+        // ENDLESS_RIGHT turns clockwise (z falls below 360), smooth or stepped; a ROTATE_TO half
+        // started by Rotate lasts RotateTime, so half of it reaches half of RotateTo.
+        [Fact]
+        public void RotateablesTurnTheirWayAndEachRotateToHalfLastsRotateTime()
+        {
+            Start();
+            Rotateable New(Rotateable.RotateDirectionType _direction, float _time, float _step)
+            {
+                var rotateable = new GameObject("Rotateable").AddComponent<Rotateable>();
+                rotateable.RotateDirection = _direction;
+                rotateable.RotateTime = _time;
+                rotateable.RotationStep = _step;
+                rotateable.RotateTo = 90f;
+                return rotateable;
+            }
+            Rotateable smooth = New(Rotateable.RotateDirectionType.ENDLESS_RIGHT, 4f, 0f);
+            Rotateable stepped = New(Rotateable.RotateDirectionType.ENDLESS_RIGHT, 0.1f, 45f);
+            Rotateable rotateTo = New(Rotateable.RotateDirectionType.ROTATE_TO, 1f, 0f);
+            smooth.Init();
+            stepped.Init();
+            rotateTo.Rotate();
+
+            Session.Wait(0.5f);
+            Assert.InRange(smooth.transform.localEulerAngles.z, 180f, 359f);
+            Assert.InRange(stepped.transform.localEulerAngles.z, 180f, 359f);
+            Assert.InRange(rotateTo.transform.localEulerAngles.z, 44f, 46f);
         }
     }
 }
