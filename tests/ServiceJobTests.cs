@@ -152,6 +152,11 @@ namespace CannonRun.Tests
             Start();
             Assert.Equal(42, (int)Player.PersistentData.Hearts);
             Assert.True(ES2.Exists(SaveGameManager.BACKUP_SAVE_GAME_FILE, file));
+
+            // Once the cloud backup has been read too, a save still goes to the main cloud file.
+            Start();
+            Player.Save();
+            Assert.Contains("CommitUpdate crsvg.dat", Run());
         }
 
         [Fact]

@@ -36,18 +36,13 @@ namespace TorvaTec
 
 		public void LoadGame(string _filename, Action<string,byte[]> _loadDataCallback, Action _loadGameDataFailed)
 		{
-			// Callbacks are stored before the checks, so a rejected call still replaces any
-			// callbacks of a load already running.
-			m_gameDataLoaded	 = _loadDataCallback;
-			m_gameDataLoadFailed = _loadGameDataFailed;
-
+			// A rejected call reports to its own caller and leaves the callbacks of a load already
+			// running in place.
 			if (!Social.localUser.authenticated)
 			{
-				if (m_gameDataLoadFailed != null)
+				if (_loadGameDataFailed != null)
 				{
-					m_gameDataLoadFailed();
-					m_gameDataLoadFailed = null;
-					m_gameDataLoaded = null;
+					_loadGameDataFailed();
 
 					if (Debug.isDebugBuild)
 					{
@@ -58,8 +53,7 @@ namespace TorvaTec
 				return;
 			}
 
-			// A second load while one runs fails at once and clears the stored callbacks, so the
-			// running load will report to nobody.
+			// A second load while one runs, up to the end of its read, fails at once.
 			if (LoadingInProgress)
 			{
 				if (Debug.isDebugBuild)
@@ -67,18 +61,19 @@ namespace TorvaTec
 					Debug.Log("Loading  in progress - cannot load again!");
 				}
 
-				if (m_gameDataLoadFailed != null)
+				if (_loadGameDataFailed != null)
 				{
-					m_gameDataLoadFailed();
-					m_gameDataLoadFailed = null;
-					m_gameDataLoaded = null;
+					_loadGameDataFailed();
 				}
 
 				return;
 			}
 
-			// LoadingInProgress drives the Update timeout; it is cleared before the read starts,
-			// so only the open step is timed.
+			m_gameDataLoaded	 = _loadDataCallback;
+			m_gameDataLoadFailed = _loadGameDataFailed;
+
+			// LoadingInProgress drives the Update timeout; it stays set until the read is done,
+			// so opening and reading are timed together.
 			LoadingInProgress = true;
 			m_fileName = _filename;
 			m_loadWaitTimeOut = LOAD_TIMEOUT;
@@ -186,16 +181,13 @@ namespace TorvaTec
 
 		public void SaveGame(string _filename, Action<bool> _savedDataCallback, byte[] _data, float _playTime)
 		{
-			// As with loads, a call that is refused still replaces the callback of a save in
-			// progress.
-			m_gameDataSaved = _savedDataCallback;
-
+			// As with loads, a call that is refused reports to its own caller and leaves the
+			// callback of a save in progress in place.
 			if (!Social.localUser.authenticated)
 			{
-				if (m_gameDataSaved != null)
+				if (_savedDataCallback != null)
 				{
-					m_gameDataSaved(false);
-					m_gameDataSaved = null;
+					_savedDataCallback(false);
 
 					if (Debug.isDebugBuild)
 					{
@@ -213,14 +205,15 @@ namespace TorvaTec
 					Debug.Log("Save still in progress - cannot save again!");
 				}
 
-				if (m_gameDataSaved != null)
+				if (_savedDataCallback != null)
 				{
-					m_gameDataSaved(false);
-					m_gameDataSaved = null;
+					_savedDataCallback(false);
 				}
 
 				return;
 			}
+
+			m_gameDataSaved = _savedDataCallback;
 
 			// The timeout starts before the open request, so the five seconds cover both opening
 			// and committing.
@@ -230,9 +223,9 @@ namespace TorvaTec
 			// becomes 1234 ms.
 			m_totalPlayTime		 =(long) _playTime;
 
-			// A metadata handle kept from an earlier open is reused, so later saves skip the open
-			// step and commit straight away.
-			if (m_saveGame == null || !m_saveGame.IsOpen)
+			// A metadata handle of this file kept from an earlier open is reused, so later saves
+			// skip the open step and commit straight away.
+			if (m_saveGame == null || !m_saveGame.IsOpen || m_saveGame.Filename != _filename)
 			{
 				// The data is parked in a field because the open callback carries no payload; a
 				// second save cannot overwrite it while SavingInProgress is set.
@@ -379,9 +372,8 @@ namespace TorvaTec
 
 		void LoadGameFromCloud(ISavedGameMetadata _saveGame)
 		{
-			// Clearing the flag here stops the timeout, so a slow read can never fire the failure
-			// callback from Update.
-			LoadingInProgress = false;
+			// The flag stays set until OnLoadGameDone, so no second load can take over the
+			// filename and callbacks while the read is pending.
 			ISavedGameClient		savedGames = PlayGamesPlatform.Instance.SavedGame;
 			savedGames.ReadBinaryData(_saveGame,OnLoadGameDone);
 		}
