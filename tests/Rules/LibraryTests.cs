@@ -50,10 +50,12 @@ namespace CannonRun.Tests.Rules
             for (int i = 0; i < 20; i++)
             {
                 Assert.Equal(new[] { "Anna", "Nna" }, new[] { Next(generator), Next(generator) }.OrderBy(_n => _n));
+                Assert.Null(Next(generator));
                 generator.Reset();
                 Assert.Equal("Anna", Next(longOnly));
                 longOnly.Reset();
             }
+            Assert.Null(Next(new MarkovNameGenerator(new[] { "anna" }, 2, 5)));
         }
 
         [Fact]
@@ -89,7 +91,7 @@ namespace CannonRun.Tests.Rules
             }
         }
 
-        // NextName retries until it finds an unused name, so a used-up generator would never return.
+        // A NextName that never returned would hang the test run.
         private static string Next(MarkovNameGenerator _generator)
         {
             Task<string> name = Task.Run(() => _generator.NextName);

@@ -168,9 +168,12 @@ namespace GarneRa.FSM
         /// </summary>
         public int GetNextState()
         {
-            // When LAST_STATE is pending, this reports an entry read from the state stack instead
-            // of the marker.
-            return m_nextState == LAST_STATE ? (int)m_stateStack[m_stateStack.Count - 1] : m_nextState;
+            // When LAST_STATE is pending, this reports the stack entry that popping would return to
+            // instead of the marker, or the current state when there is none.
+            if (m_nextState != LAST_STATE)
+                return m_nextState;
+            int ownEntry = m_stateStack.Count > 0 && ((FSMState)m_states[m_currentState]).Stack ? 1 : 0;
+            return m_stateStack.Count > ownEntry ? (int)m_stateStack[ownEntry] : m_currentState;
         }
 
         /// <summary>

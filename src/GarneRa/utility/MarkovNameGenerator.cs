@@ -10,6 +10,7 @@ namespace GarneRa.utility
     /// </summary>
     public class MarkovNameGenerator
     {
+        private const int MAX_TRIES = 1000;
         private readonly int m_minLength;
         private readonly int m_order;
         private readonly Random m_rnd = new Random();
@@ -84,13 +85,20 @@ namespace GarneRa.utility
             get
             {
                 // Retries until the result is unused and at least m_minLength long. When no such
-                // name remains reachable, this keeps retrying until Reset clears the used list.
+                // name is found in MAX_TRIES draws, e.g. all reachable names are used, this gives
+                // null; Reset clears the used list.
                 string name;
+                int tries = 0;
 
                 // get new name if already used
                 // or name length is too few
                 do
                 {
+                    if (++tries > MAX_TRIES)
+                    {
+                        return null;
+                    }
+
                     // pick a random seed sequence
                     int sampleCounter = m_rnd.Next(m_samples.Count);
                     // This needs at least one sample left after filtering. The name grows to at
