@@ -128,14 +128,15 @@ namespace CannonRun
             float currY = CurrentBackground.transform.position.y;
             Vector3 topPos = m_topBackground.transform.position;
 
-            // Loops until the camera lies inside the first background, so it takes one step per
-            // background height.
-            while (!IsPlayerOnBackground(CurrentBackground.transform))
+            // Loops until the camera's height lies inside the first background, so it takes one
+            // step per background height; a top edge belongs to the background above.
+            float cameraY = Camera.main.transform.position.y;
+            while (cameraY < CurrentBackground.transform.position.y - BackgroundSizeY || cameraY >= CurrentBackground.transform.position.y)
             {
                 currY = CurrentBackground.transform.position.y;
                 Vector3 currPos = CurrentBackground.transform.position;
 
-                currPos.y = Camera.main.transform.position.y > currY ? currY + BackgroundSizeY : currY - BackgroundSizeY;
+                currPos.y = cameraY >= currY ? currY + BackgroundSizeY : currY - BackgroundSizeY;
                 CurrentBackground.transform.position = currPos;
             }
 
@@ -149,6 +150,9 @@ namespace CannonRun
             bottomPos.y = currY - BackgroundSizeY;
             m_bottomBackground.transform.position = bottomPos;
 
+            // Cleared as in Update, so the next change of background finds its neighbours afresh.
+            m_topBackground = null;
+            m_bottomBackground = null;
         }
     }
 }

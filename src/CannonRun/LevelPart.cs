@@ -38,9 +38,10 @@ namespace CannonRun
                 if (BottomPos > y)
                 {
                     BottomPos = y;
+                    // Only the lowest cannon keeps the flag; one replaced by a lower one loses it.
+                    if (FirstCannon != null)
+                        FirstCannon.IsFirstCannon = false;
                     FirstCannon = cannon;
-                    // Only the lowest cannon so far is flagged; a cannon replaced later by a lower
-                    // one keeps its flag.
                     FirstCannon.IsFirstCannon = true;
                 }
                 if (TopPos < y)

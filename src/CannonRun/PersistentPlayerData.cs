@@ -150,6 +150,8 @@ namespace CannonRun
 
                 _writer.Write(ValidateBelowZero((int)TutorialPartsPlayed), "TutorialPartsPlayed");
 
+                _writer.Write(ValidateBelowZero((float)PlayTime), "PlayTime");
+
                 _writer.Write((bool)BestQuality, "BestQuality");
                 _writer.Write((bool)PowerSave, "PowerSave");
 

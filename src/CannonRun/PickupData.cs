@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes;
 using GarneRa.utility;
 
@@ -24,9 +25,8 @@ namespace CannonRun
             Type = (Pickup.PickupType) int.Parse(_data[DATA_TYPE].Trim());
             Name = (_data[DATA_NAME].Trim());
             Value = int.Parse(_data[DATA_VALUE].Trim());
-            // float.Parse uses the current culture, so a decimal separator differing from the
-            // table can fail or misread.
-            Probablity = float.Parse(_data[DATA_PROBABILITY].Trim());
+            // The table writes decimals with a point, whatever the device's culture.
+            Probablity = float.Parse(_data[DATA_PROBABILITY].Trim(), CultureInfo.InvariantCulture);
         }
     }
 }

@@ -17,6 +17,12 @@ namespace CannonRun
             EasyTouch.On_TouchUp += OnTouchUp;
         }
 
+        private void OnDestroy()
+        {
+            EasyTouch.On_TouchStart -= OnTouchStart;
+            EasyTouch.On_TouchUp -= OnTouchUp;
+        }
+
         private void OnTouchStart( Gesture _gesture )
         {
             if ( !Game.Instance.IsPlaying() ) return;

@@ -293,8 +293,8 @@ namespace CannonRun
 
             var currentJuiceLevel = Game.Instance.Player.JuiceDataList[Game.Instance.Player.PersistentData.JuiceLevel];
 
-            // Advances the tier only while JuiceLevel is below the list count.
-            if (Game.Instance.Player.JuiceDataList.Count > Game.Instance.Player.PersistentData.JuiceLevel)
+            // Advances the tier only while JuiceLevel is below the last tier, which it then stays on.
+            if (Game.Instance.Player.JuiceDataList.Count - 1 > Game.Instance.Player.PersistentData.JuiceLevel)
             {
                 Game.Instance.Player.PersistentData.JuiceLevel++;
             }

@@ -6,8 +6,8 @@ using UnityEngine;
 namespace CannonRun
 {
     /// <summary>
-    /// Wraps the Supersonic rewarded video. The reward, not the close, ends Showing and fires the
-    /// callback.
+    /// Wraps the Supersonic rewarded video. The reward ends Showing and fires the callback; a close
+    /// without a reward ends it as a failure.
     /// </summary>
     public class RewardedAds : MonoBehaviour
     {
@@ -156,12 +156,30 @@ namespace CannonRun
         }
 
         /// <summary>
-        /// Only restores audio. Unpausing and the callback happen in AdRewardedEvent.
+        /// Restores audio. Unpausing and the callback happen in AdRewardedEvent, unless the video was
+        /// closed before its reward: then they happen here, and the callback gets false.
         /// </summary>
         private void AdClosedEvent()
         {
             AudioSystem.Instance.SetMusicVolume(m_musicVolume);
             AudioSystem.Instance.SetSfxVolume(m_sfxVolume);
+
+            if (!Showing)
+            {
+                return;
+            }
+
+            if (UIManager.gamePaused)
+            {
+                UIManager.TogglePause();
+            }
+
+            Showing = false;
+
+            if (m_successCallback != null)
+            {
+                m_successCallback(false);
+            }
         }
 
         /// <summary>

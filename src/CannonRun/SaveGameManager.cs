@@ -546,11 +546,12 @@ namespace CannonRun
         }
 
         /// <summary>
-        /// Loads the current backup first; SaveBackupAll then decides whether to replace it.
+        /// Loads the current backup first; SaveBackupAll then decides whether to replace it. Skipped
+        /// while a load runs, since LoadBackup would then answer null as if there were no backup.
         /// </summary>
         public void SaveBackup(PersistentPlayerData _newData)
         {
-            if (_newData == null)
+            if (_newData == null || Fsm.GetState() != STATE_IDLE)
                 return;
 
             m_newBackupData = _newData;

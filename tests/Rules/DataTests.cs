@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -25,10 +26,14 @@ namespace CannonRun.Tests.Rules
         [Fact]
         public void PickupDataHasOneRowPerTypeWithRunningProbabilities()
         {
-            // Loaded once per process: cleared so this run's first pickup loads it.
+            // Loaded once per process: cleared so this run's first pickup loads it, on a device
+            // whose culture writes decimals with a comma.
             Pickup.DataList = null;
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Start();
             Run("click Play", "wait 1");
+            CultureInfo.CurrentCulture = culture;
             List<PickupData> pickups = Pickup.DataList;
 
             Assert.Equal(Enumerable.Range(0, (int)Pickup.PickupType.NUM), pickups.Select(_p => (int)_p.Type));

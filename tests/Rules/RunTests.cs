@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -83,6 +84,58 @@ namespace CannonRun.Tests.Rules
             Assert.Equal(_aims, (int)data.AimHelper);
             Assert.Equal(_pickupsUnlocked, Player.PickupsUnlocked);
             Assert.Equal(-0.5f * (collected - 2) / Player.JuiceDataList[_level + 1].ValueNeeded, meter.y, 4);
+        }
+
+        // Completing the last tier grants its heart and stays on it.
+        [Fact]
+        public void ResultOnTheLastTierStaysOnIt()
+        {
+            Start();
+            int last = Player.JuiceDataList.Count - 1;
+            int hearts = Player.PersistentData.Hearts;
+            Player.PersistentData.JuiceLevel = last;
+            Player.PersistentData.Juice = Player.JuiceDataList[last].AccumulatedValue - 2f;
+
+            Crash();
+            Run("click DieGiveUp", "wait 10");
+
+            Assert.Equal(last, (int)Player.PersistentData.JuiceLevel);
+            Assert.Equal(hearts + 1, (int)Player.PersistentData.Hearts);
+        }
+
+        [Fact]
+        public void OnlyTheLowestCannonOfAPartIsItsFirst()
+        {
+            Start();
+            var part = new GameObject("Part").AddComponent<LevelPart>();
+            Cannon[] cannons = new[] { 8f, 0f }.Select(_y =>
+            {
+                var cannon = new GameObject("Cannon").AddComponent<Cannon>();
+                cannon.transform.SetParent(part.transform, false);
+                cannon.transform.position = new Vector3(0f, _y, 0f);
+                return cannon;
+            }).ToArray();
+
+            part.Init();
+
+            Assert.Equal(new[] { false, true }, cannons.Select(_c => _c.IsFirstCannon));
+        }
+
+        // The camera in the first background, then on a top edge far above all of them, then onto
+        // the background above.
+        [Fact]
+        public void BackgroundsAreRebuiltAroundACameraThatLeftThemAll()
+        {
+            Start();
+            EndlessBackground background = Game.EndlessBackground;
+            background.StartLevel();
+            foreach (float y in new[] { -5f, 100f, 100f, 130f })
+            {
+                Camera.main.transform.position = new Vector3(0f, y, -20f);
+                Assert.True(Task.Run(background.Update).Wait(5000), "no background holds the camera");
+            }
+
+            Assert.Equal(new[] { 125f, 150f, 175f }, background.Backgrounds.Select(_b => _b.transform.position.y));
         }
 
         // ENDLESS_RIGHT turns clockwise (z falls below 360), smooth or stepped; a ROTATE_TO half

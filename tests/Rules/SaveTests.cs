@@ -62,7 +62,7 @@ namespace CannonRun.Tests.Rules
             {
                 Hearts = 7, HeartsCollected = 3, Juice = 12.5f, JuiceLevel = 2, AimHelper = 4, MaxHeight = 120, MaxHeight1X = 60,
                 SuperFruits = 5, AdsWatched = 6, AdsRemoved = true, LastInterstitial = 2, TutorialPartsPlayed = 5,
-                BestQuality = false, PowerSave = true, RatingPopup = 1, LastDailyReward = 1234.5
+                BestQuality = false, PowerSave = true, RatingPopup = 1, LastDailyReward = 1234.5, PlayTime = 3.5f
             };
             data.AddAchievementTriggered("achievement_ad_fan");
 
@@ -71,6 +71,7 @@ namespace CannonRun.Tests.Rules
             Assert.Equal(Describe(data), Describe(loaded));
             Assert.Equal(new[] { "achievement_ad_fan" }, Ids(loaded));
             Assert.Equal((0.25f, 0.5f), (loaded.TempMusicVolume, loaded.TempSfxVolume));
+            Assert.Equal(3.5f, (float)loaded.PlayTime);
             Assert.Equal(0, loaded.InvalidCount);
         }
 
