@@ -187,7 +187,9 @@ namespace CannonRun
 
             ChangeText( currentHeight, recordHeight );
             UpdateButtons( );
-            TriggerBeatPulse( );
+            // UpdateButtons already started a pulse; restarting kills it instead of leaving it
+            // running unreferenced.
+            RestartTriggerBeat( );
 
             GoogleAnalyticsV4.instance.LogScreen( "LiveOrDiePopup" );
         }

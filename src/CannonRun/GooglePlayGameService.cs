@@ -95,8 +95,9 @@ namespace CannonRun
 			}
 
 			// Once timed out, the attempt is no longer pending, so a late result from Authenticate
-			// is treated as a failure.
+			// is treated as a failure and its callback, already told, is not called again.
 			m_signIn = false;
+			m_signInCallback = null;
 		}
 
 		//--------------------------------------------------------------------------------------------------

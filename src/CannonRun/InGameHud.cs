@@ -64,6 +64,7 @@ namespace CannonRun
 			// Kill any running fall/fade from RemoveStars, then restore colour, position and scale
 			// before reusing the star.
 			Stars[m_stars].transform.DOKill();
+			Stars[m_stars].GetComponent<Image>().DOKill();
 			Stars[m_stars].SetActive(true);
 			Stars[m_stars].GetComponent<Image>().color = Color.white;
 			Stars[m_stars].transform.localPosition = m_startPositions[m_stars];

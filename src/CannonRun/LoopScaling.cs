@@ -20,6 +20,8 @@ namespace CannonRun
         Vector2 m_originalSize;
         Vector2 m_TargetSize;
         RectTransform m_RectTransform;
+        Tweener m_popInTween;
+        Tweener m_scalingTween;
 
 	    // Use this for initialization
 	    void Awake ()
@@ -33,7 +35,7 @@ namespace CannonRun
         void StartScaling()
         {
             // Runs on unscaled time so the loop continues while the game is paused.
-            m_RectTransform.DOSizeDelta(m_TargetSize, ScaleTime).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear).SetUpdate(true).SetId("Scaling");
+            m_scalingTween = m_RectTransform.DOSizeDelta(m_TargetSize, ScaleTime).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear).SetUpdate(true).SetId("Scaling");
         }
 	
         void OnEnable()
@@ -43,7 +45,7 @@ namespace CannonRun
             {
                 Debug.Log("Popin");
                 // Grows from zero size to the original size, then hands over to the endless loop.
-                m_RectTransform.DOSizeDelta(Vector2.zero, PopInTime).From().OnComplete(StartScaling).SetEase(Ease.OutBack).SetUpdate(true).SetId("PopIn").SetDelay(PopInDelay);
+                m_popInTween = m_RectTransform.DOSizeDelta(Vector2.zero, PopInTime).From().OnComplete(StartScaling).SetEase(Ease.OutBack).SetUpdate(true).SetId("PopIn").SetDelay(PopInDelay);
             }
             else
             {
@@ -53,10 +55,10 @@ namespace CannonRun
 
         void OnDisable()
         {
-            // These ids are global, so disabling one instance also kills the tweens of every other
-            // LoopScaling.
-            DOTween.Kill("PopIn", true);
-            DOTween.Kill("Scaling", true);
+            // Only this instance's tweens are killed; completing the pop-in starts the loop, so the
+            // loop is killed after it.
+            GameUtils.KillTween(ref m_popInTween, true);
+            GameUtils.KillTween(ref m_scalingTween, true);
 
             m_RectTransform.sizeDelta = m_originalSize;
         }

@@ -12,9 +12,11 @@ namespace CannonRun
         public GameObject ObstacleEnemyHover;
 
         private Animator m_animator;
+        private Tweener m_hoverTween;
 
         /// <summary>
-        /// Called again on reuse; the old hover is killed first so loops don't stack and drift.
+        /// Called again on reuse; the old hover is rewound to its rest position and killed first so
+        /// loops don't stack and drift.
         /// </summary>
         public void Init(Moveable _moveable)
         {
@@ -22,8 +24,9 @@ namespace CannonRun
             {
                 m_animator = ObstacleEnemyAsset.GetComponent<Animator>();
             }
-            ObstacleEnemyHover.transform.DOKill(true);
-            ObstacleEnemyHover.transform.DOLocalMoveY(0.25f, 1).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutCubic).SetId("ObstacleHover");
+            m_hoverTween?.Rewind(true);
+            ObstacleEnemyHover.transform.DOKill();
+            m_hoverTween = ObstacleEnemyHover.transform.DOLocalMoveY(0.25f, 1).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutCubic).SetId("ObstacleHover");
         }
 
         public void PlayHitAnimation(Action _onComplete = null)
@@ -40,7 +43,8 @@ namespace CannonRun
 
         void OnDisable()
         {
-            ObstacleEnemyHover.transform.DOKill(true);
+            m_hoverTween?.Rewind(true);
+            ObstacleEnemyHover.transform.DOKill();
         }
     }
 }

@@ -33,6 +33,8 @@ namespace CannonRun
         static Material m_aimingHelpMaterial;
         static Material m_pickupMaterial;
         private Tweener m_bpmTweener;
+        // Scale set by ChangeMesh for the current type; the beat pulse returns to it.
+        private Vector3 m_meshScale = Vector3.one;
 
         public void Init(Pickup _pickup)
         {
@@ -100,6 +102,7 @@ namespace CannonRun
                     MeshRenderer.sharedMesh = Aim;
                     break;
             }
+            m_meshScale = transform.localScale;
             // Aim pickups use the aiming material; every fruit shares the pickup material.
             MeshRenderer.material = _type == Pickup.PickupType.AIM ? m_aimingHelpMaterial : m_pickupMaterial;
 
@@ -127,7 +130,7 @@ namespace CannonRun
             {
                 return;
             }
-            m_bpmTweener.Kill(false);
+            GameUtils.KillTween(ref m_bpmTweener, false);
             gameObject.transform.localScale = Vector3.one;
         }
 
@@ -155,7 +158,8 @@ namespace CannonRun
             }
 
             m_bpmTweener.Kill(false);
-            gameObject.transform.localScale = Vector3.one;
+            // Back to the scale ChangeMesh set, so a super pickup keeps its larger size.
+            gameObject.transform.localScale = m_meshScale;
             TriggerBeatPulse();
         }
     }

@@ -30,13 +30,15 @@ namespace CannonRun
 		private bool m_isHappy;
 		private bool m_isblinking;
 		private bool m_isDead;
+		// The blink coroutine that is running or waiting; each step starts the next one.
+		private IEnumerator m_blinking;
 		private Tweener m_bpmTweener;
 		private Tweener m_splatFade;
 
 		/// <summary>
-		/// Color takes 0..1 components, so 255 clamps to full intensity and this gives magenta.
+		/// Magenta; Color takes 0..1 components, so the fade toward black is visible from its start.
 		/// </summary>
-		private readonly Color m_paintSplatColor = new Color( 255, 0, 255 );
+		private readonly Color m_paintSplatColor = new Color( 1, 0, 1 );
 
 		#endregion
 
@@ -63,9 +65,13 @@ namespace CannonRun
 			m_isFalling = false;
 			m_animator.SetTrigger( "Load" );
 			m_isHappy = true;
-			// Each call starts another blink chain, so loading twice without a shot between runs
-			// two chains at once.
-			StartCoroutine( Blinking( ) );
+			// The waiting blink chain is stopped first, so loading twice without a shot between
+			// still runs one chain.
+			if ( m_blinking != null )
+			{
+				StopCoroutine( m_blinking );
+			}
+			StartCoroutine( m_blinking = Blinking( ) );
 			TrailRenderer.enabled = false;
 		}
 
@@ -157,7 +163,7 @@ namespace CannonRun
 			m_isblinking = false;
 			DieFX.SetActive( false );
 			TrailRenderer.enabled = true;
-			StartCoroutine( Blinking( ) );
+			StartCoroutine( m_blinking = Blinking( ) );
 			PaintSplat.SetActive( false );
 		}
 
@@ -239,14 +245,14 @@ namespace CannonRun
 				ChangeFace( "Blink" );
 				m_isblinking = true;
 				yield return new WaitForSeconds( Random.Range( 0.15f, 0.25f ) );
-				StartCoroutine( Blinking( ) );
+				StartCoroutine( m_blinking = Blinking( ) );
 			}
 			else
 			{
 				ChangeFace( "Happy" );
 				m_isblinking = false;
 				yield return new WaitForSeconds( Random.Range( 0.75f, 2.0f ) );
-				StartCoroutine( Blinking( ) );
+				StartCoroutine( m_blinking = Blinking( ) );
 			}
 		}
 

@@ -200,7 +200,7 @@ namespace CannonRun
             }
 
             // Duration is capped at CountDuration.
-            var duration = Math.Min(m_juiceCollected - (m_remainingJuice / MinJuicePerSecond), CountDuration);
+            var duration = Math.Min((m_juiceCollected - m_remainingJuice) / MinJuicePerSecond, CountDuration);
             
             if (m_speedUpAll)
             {

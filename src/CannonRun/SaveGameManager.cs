@@ -137,7 +137,8 @@ namespace CannonRun
                 if (_data == null && !ES2.Exists(_fileName, _settings)) 
                     return false;
                 
-                ES2Reader reader = _data == null ? ES2Reader.Create(_fileName, _settings) : ES2Reader.Create(_data, _settings);
+                // Disposed when the try block is left, also when reading throws.
+                using ES2Reader reader = _data == null ? ES2Reader.Create(_fileName, _settings) : ES2Reader.Create(_data, _settings);
 
                 // This value is overwritten two lines later by the stored tag, or by 0 when the
                 // tag is absent.
@@ -148,7 +149,6 @@ namespace CannonRun
                 TimeStamp = reader.TagExists("TimeStamp") ? reader.Read<long>("TimeStamp") : 0;
 
                 bool success = _playerData.LoadWithTags(reader);
-                reader.Dispose();
                 
                 if(Debug.isDebugBuild)
                 {
@@ -199,9 +199,9 @@ namespace CannonRun
 
         public byte[] GetSaveFileData()
         {
-            if (!ES2.Exists(SAVE_GAME_FILE))
+            if (!ES2.Exists(SAVE_GAME_FILE, m_prefSettings))
                 return null;
-            ES2Reader reader = ES2Reader.Create(SAVE_GAME_FILE, m_prefSettings);
+            using ES2Reader reader = ES2Reader.Create(SAVE_GAME_FILE, m_prefSettings);
             return reader.stream.ReadAllBytes();
         }
 
@@ -564,6 +564,10 @@ namespace CannonRun
             if(_backupData != null && _backupData.Hearts > m_newBackupData.Hearts)
                 return;
             
+            // A writer still waiting for its cloud callback is replaced here; the cloud save already
+            // has its bytes.
+            if(m_es2BackupWriter != null)
+                m_es2BackupWriter.Dispose();
             if (!SaveWithTags(m_newBackupData, BACKUP_SAVE_GAME_FILE, m_prefSettings, ref m_es2BackupWriter))
             {
                 if(m_es2BackupWriter != null)
@@ -611,6 +615,10 @@ namespace CannonRun
         /// </summary>
         private void SaveAll(PersistentPlayerData _data)
         {
+            // A writer still waiting for its cloud callback is replaced here; the cloud save already
+            // has its bytes.
+            if(m_es2Writer != null)
+                m_es2Writer.Dispose();
             if (!SaveWithTags(_data, SAVE_GAME_FILE, m_prefSettings, ref m_es2Writer))
             {
                 if(m_es2Writer != null)
@@ -621,8 +629,8 @@ namespace CannonRun
             ES2.SaveRaw(m_es2Writer.stream.ReadAllBytes(), SAVE_GAME_FILE, m_fileSettings);
 
 
-            // The writer is disposed in CloudDataSaved. A second save before that callback
-            // replaces m_es2Writer.
+            // The writer is disposed in CloudDataSaved, or by a second save that comes before that
+            // callback; either way the cloud save keeps its own copy of the bytes.
             m_savedGameInterface.SaveGame(SAVE_GAME_FILE, CloudDataSaved, m_es2Writer.stream.ReadAllBytes(), _data.Juice);
             
         }

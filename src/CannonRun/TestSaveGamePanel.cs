@@ -32,6 +32,7 @@ namespace CannonRun
         private const int BUTTON_CRR_FILE = 13;
 
         private CanvasGroup m_canvasGroup;
+        private Tween m_attachTap;
 
         public void Show(Vector3 _position)
         {
@@ -124,7 +125,17 @@ namespace CannonRun
         {
             // The tap handler is attached after a 0.25s delay, so the tap that opened the panel
             // does not close it at once. The final true makes the delay ignore Unity's timeScale.
-            DOVirtual.DelayedCall(0.25f, () => { EasyTouch.On_SimpleTap += OnSimpleTap; }, true);
+            m_attachTap = DOVirtual.DelayedCall(0.25f, () => { EasyTouch.On_SimpleTap += OnSimpleTap; }, true);
+        }
+
+        /// <summary>
+        /// Hidden or destroyed: the pending attach is dropped and the tap handler removed, so
+        /// handlers don't pile up over shows.
+        /// </summary>
+        private void OnDisable()
+        {
+            m_attachTap.Kill();
+            EasyTouch.On_SimpleTap -= OnSimpleTap;
         }
 
         /// <summary>

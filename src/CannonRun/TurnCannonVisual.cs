@@ -24,6 +24,8 @@ namespace CannonRun
         public void ToggleCogwheel(bool _isActive)
         {
             var targetScale = _isActive ? 1 : 0;
+            // A shrink still running would otherwise deactivate the wheel after it is shown again.
+            TurnCannonWheel.transform.DOKill();
             if (_isActive)
             {
                 TurnCannonWheel.SetActive(true);

@@ -41,8 +41,8 @@ namespace CannonRun
 				return;
 			}
 
-			// Any case other than turn logs the Stars label.
-			GoogleAnalyticsV4.instance.LogEvent("GameEvent", isTurnParts? "TutorialNotification_TurnCannon": "TutorialNotification_Stars", string.Empty, 1);
+			// Each hint logs its own label.
+			GoogleAnalyticsV4.instance.LogEvent("GameEvent", isTurnParts? "TutorialNotification_TurnCannon": isStarParts? "TutorialNotification_Stars": "TutorialNotification_General", string.Empty, 1);
 
 			PauseGame();
 
