@@ -302,6 +302,10 @@ namespace CannonRun
         {
             try
             {
+                // A writer still waiting for its cloud callback is replaced here; the cloud save
+                // already has its bytes.
+                if (_writer != null)
+                    _writer.Dispose();
                 _writer = ES2Writer.Create(_fileName, _settings);
 
                 bool success;
@@ -333,6 +337,10 @@ namespace CannonRun
         {
             try
             {
+                // A writer still waiting for its cloud callback is replaced here; the cloud save
+                // already has its bytes.
+                if (_writer != null)
+                    _writer.Dispose();
                 _writer = ES2Writer.Create(_fileName, _settings);
 
                 bool success;
@@ -564,10 +572,6 @@ namespace CannonRun
             if(_backupData != null && _backupData.Hearts > m_newBackupData.Hearts)
                 return;
             
-            // A writer still waiting for its cloud callback is replaced here; the cloud save already
-            // has its bytes.
-            if(m_es2BackupWriter != null)
-                m_es2BackupWriter.Dispose();
             if (!SaveWithTags(m_newBackupData, BACKUP_SAVE_GAME_FILE, m_prefSettings, ref m_es2BackupWriter))
             {
                 if(m_es2BackupWriter != null)
@@ -615,10 +619,6 @@ namespace CannonRun
         /// </summary>
         private void SaveAll(PersistentPlayerData _data)
         {
-            // A writer still waiting for its cloud callback is replaced here; the cloud save already
-            // has its bytes.
-            if(m_es2Writer != null)
-                m_es2Writer.Dispose();
             if (!SaveWithTags(_data, SAVE_GAME_FILE, m_prefSettings, ref m_es2Writer))
             {
                 if(m_es2Writer != null)
