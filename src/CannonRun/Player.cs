@@ -132,13 +132,13 @@ namespace CannonRun
             Rigidbody.useGravity = true;
 
             // Rotates Vector2.up by the cannon's z angle, so the launch direction follows the
-            // barrel. At 90 degrees, cs = 1 and cc = 0, giving dir = (-1, 0).
+            // barrel. At 90 degrees, sin = 1 and cos = 0, giving dir = (-1, 0).
             float theta = CurrentCannon.transform.eulerAngles.z * Mathf.Deg2Rad;
-            float cs = Mathf.Sin( theta );
-            float cc = Mathf.Cos( theta );
+            float sin = Mathf.Sin( theta );
+            float cos = Mathf.Cos( theta );
             var upVec = Vector2.up;
-            Vector2 dir = new Vector2( upVec.x * cc - upVec.y * cs, 
-                upVec.x * cs + upVec.y * cc );
+            Vector2 dir = new Vector2( upVec.x * cos - upVec.y * sin, 
+                upVec.x * sin + upVec.y * cos );
 
             if ( m_multiplierTimer > 0 && CurrentCannon.Type != Cannon.CannonType.AUTO ) CurrentCannon.Visual.ShowBonusEffect();
 
@@ -191,9 +191,9 @@ namespace CannonRun
 
             SaveGameManager.Instance.Fsm.SetState( SaveGameManager.STATE_IDLE );
 
-            SaveGameManager.Instance.DeleteFile( "crsvg.bak", 1, true );
-            SaveGameManager.Instance.DeleteFile( "crsvg.bak", 2, true );
-            SaveGameManager.Instance.DeleteFile( "crsvg.bak", 0, true );
+            SaveGameManager.Instance.DeleteFile( SaveGameManager.BACKUP_SAVE_GAME_FILE, SaveGameManager.PREFS_DATA, true );
+            SaveGameManager.Instance.DeleteFile( SaveGameManager.BACKUP_SAVE_GAME_FILE, SaveGameManager.FILE_DATA, true );
+            SaveGameManager.Instance.DeleteFile( SaveGameManager.BACKUP_SAVE_GAME_FILE, SaveGameManager.CLOUD_DATA, true );
 
             Directory.Delete(Application.persistentDataPath, true);
             
@@ -699,7 +699,7 @@ namespace CannonRun
             }
 
             // Height is measured from 40 units up, so positions below that count as negative.
-            float height = transform.position.y - 40f;
+            float height = transform.position.y - EndlessLevel.START_POS;
             if ( MaxHeight < height ) MaxHeight = height;
             if ( MaxHeight1X < height - m_startHeight1X ) MaxHeight1X = height - m_startHeight1X;
 
