@@ -53,9 +53,9 @@ namespace CannonRun
                     m_position.y = curr.transform.position.y + curr.TopPos + 1.5f;
                 }
 
-                // Subtracting 40 matches EndlessLevel.START_POS, so the first part reads as zero
+                // Subtracting EndlessLevel.START_POS (40) makes the first part read as zero
                 // metres; a negative height keeps the sign offscreen.
-                var dist = (int)(m_position.y - 40.0f);
+                var dist = (int)(m_position.y - EndlessLevel.START_POS);
                 if (dist < 0)
                 {
                     m_offscreenPos.y = m_position.y;

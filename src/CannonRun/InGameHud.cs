@@ -123,11 +123,11 @@ namespace CannonRun
 		{
 			// Shows the larger of this run and the stored best, e.g. run 120, best 95 gives "120m"
 			// in the record colour.
-			float currentHeight = _persistentHeight < _currentHeight ? _currentHeight : _persistentHeight;
+			float shownHeight = _persistentHeight < _currentHeight ? _currentHeight : _persistentHeight;
 
 			_textField.color = _persistentHeight > _currentHeight ? MeterNormalColor : MeterRecordColor;
 			
-			_textField.text = ((int)currentHeight).ToString() + "m";
+			_textField.text = ((int)shownHeight).ToString() + "m";
 		}
 
 		/// <summary>

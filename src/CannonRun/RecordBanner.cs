@@ -104,7 +104,7 @@ namespace CannonRun
 
 			// Placed 40 units above the preview height, e.g. a record of 300 with preview 100 puts
 			// it at 240.
-			m_position.y = m_currentRecord - PREVIEW_METERS[nextIndex] + 40f;
+			m_position.y = m_currentRecord - PREVIEW_METERS[nextIndex] + EndlessLevel.START_POS;
 			transform.position = m_position;
 
 			if (nextIndex > RECORD_PREVIEW_0_M)

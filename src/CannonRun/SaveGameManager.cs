@@ -771,7 +771,7 @@ namespace CannonRun
 
         private void ShowMessage(string _message, string _title = "Error")
         {
-            MNAndroidDialog nad = MNAndroidNative.showMessage(_title, _message, MNAndroidDialogTheme.ThemeDeviceDefaultLight);
+            MNAndroidNative.showMessage(_title, _message, MNAndroidDialogTheme.ThemeDeviceDefaultLight);
         }
 
         /// <summary>

@@ -30,9 +30,9 @@ namespace CannonRun
 				return;
 			}
 
-			bool isTurnParts = Game.Instance.Player.PersistentData.TutorialPartsPlayed == 4;
-			bool isStarParts = Game.Instance.Player.PersistentData.TutorialPartsPlayed == 5;
-			bool isGeneralParts = Game.Instance.Player.PersistentData.TutorialPartsPlayed == 1;
+			bool isTurnParts = Game.Instance.Player.PersistentData.TutorialPartsPlayed == EndlessLevel.TUTORIAL_PART_TURN;
+			bool isStarParts = Game.Instance.Player.PersistentData.TutorialPartsPlayed == EndlessLevel.TUTORIAL_PART_EXPLODE;
+			bool isGeneralParts = Game.Instance.Player.PersistentData.TutorialPartsPlayed == EndlessLevel.TUTORIAL_PART_START;
 
 
 			if (!isTurnParts && !isStarParts && !isGeneralParts)

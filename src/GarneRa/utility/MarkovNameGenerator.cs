@@ -100,14 +100,14 @@ namespace GarneRa.utility
                     }
 
                     // pick a random seed sequence
-                    int sampleCounter = m_rnd.Next(m_samples.Count);
+                    int sampleIndex = m_rnd.Next(m_samples.Count);
                     // This needs at least one sample left after filtering. The name grows to at
                     // most this sample's length.
-                    int maxSampleLength = m_samples[sampleCounter].Length;
+                    int maxSampleLength = m_samples[sampleIndex].Length;
 
                     // The start is drawn below Length - order, so the seed always has a following
                     // letter in the chains.
-                    name = m_samples[sampleCounter].Substring(m_rnd.Next(0, m_samples[sampleCounter].Length - m_order), m_order);
+                    name = m_samples[sampleIndex].Substring(m_rnd.Next(0, m_samples[sampleIndex].Length - m_order), m_order);
 
                     // keep adding characters until we hit a terminal chain
                     while (name.Length < maxSampleLength)
