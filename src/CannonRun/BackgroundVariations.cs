@@ -16,10 +16,10 @@ namespace CannonRun
             {
                 // Each slot picks the variation or its original with even odds; Variations and
                 // Originals must have the same length.
-                bool val = Random.Range(0, 2) == 0;
+                bool showVariation = Random.Range(0, 2) == 0;
 
-                Variations[i].SetActive(val);
-                Originals[i].SetActive(!val);
+                Variations[i].SetActive(showVariation);
+                Originals[i].SetActive(!showVariation);
             }
         }
 

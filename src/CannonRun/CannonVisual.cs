@@ -75,7 +75,7 @@ namespace CannonRun
             // still carries it.
             if (m_cannon.Type == Cannon.CannonType.TURN && TurnCannonVisual == null)
             {
-                TurnCannonVisual = Instantiate(TurnCannonVisualPrefab, transform, false) as TurnCannonVisual;
+                TurnCannonVisual = Instantiate(TurnCannonVisualPrefab, transform, false);
                 if (TurnCannonVisual != null)
                 {
                     TurnCannonVisual.Init();

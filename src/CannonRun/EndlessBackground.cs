@@ -69,7 +69,7 @@ namespace CannonRun
             if (m_lastBackground == CurrentBackground) return;
             float currY = CurrentBackground.transform.position.y;
 
-            GameObject isEmpty = null;
+            GameObject freeBackground = null;
             for (int i = 0; i < Backgrounds.Length; i++)
             {
                 if (Backgrounds[i] == CurrentBackground) continue;
@@ -83,18 +83,18 @@ namespace CannonRun
                 else if (System.Math.Abs(currY - otherY - 2 * BackgroundSizeY) < GarneRa.utility.Math.TOLERANCE ||
                          System.Math.Abs(currY - otherY + 2 * BackgroundSizeY) < GarneRa.utility.Math.TOLERANCE)
                 {
-                    isEmpty = Backgrounds[i];
+                    freeBackground = Backgrounds[i];
                 }
             }
 
             // Only one neighbour is missing when the camera reaches the end of the stack, and the
             // free background far away fills that gap.
-            if (isEmpty != null)
+            if (freeBackground != null)
             {
                 if (m_topBackground == null)
-                    m_topBackground = isEmpty;
+                    m_topBackground = freeBackground;
                 else if (m_bottomBackground == null)
-                    m_bottomBackground = isEmpty;
+                    m_bottomBackground = freeBackground;
             }
 
             // Both neighbours must be set here; with fewer than three backgrounds this
@@ -125,8 +125,8 @@ namespace CannonRun
             CurrentBackground = Backgrounds[0];
             m_topBackground = Backgrounds[1];
             m_bottomBackground = Backgrounds[2];
-            float currY = CurrentBackground.transform.position.y;
-            Vector3 topPos = m_topBackground.transform.position;
+            float currY;
+            Vector3 topPos;
 
             // Loops until the camera's height lies inside the first background, so it takes one
             // step per background height; a top edge belongs to the background above.

@@ -62,10 +62,10 @@ namespace CannonRun
 
             // Exactly DIFFICULTY_LEVELS entries are required, because GetRandomLevelPartIndex
             // reads one per difficulty step.
-            if (HeightLevels.Length != 4)
+            if (HeightLevels.Length != DIFFICULTY_LEVELS)
                 throw new System.ApplicationException("please enter 5 height levels in inspector!");
 
-            if (JuiceLevels.Length != 4)
+            if (JuiceLevels.Length != DIFFICULTY_LEVELS)
                 throw new System.ApplicationException("please enter 5 juice levels in inspector!");
 
             m_activeLevelParts = new List<int>();
@@ -202,7 +202,7 @@ namespace CannonRun
                 int randomIndex = GetRandomLevelPartIndex();
                 if (m_activeLevelParts.Contains(randomIndex)) continue;
 
-                LevelPart levelPart = null;
+                LevelPart levelPart;
                 // Prefabs are instantiated once and the same object is reused on later draws,
                 // keyed by prefab index.
                 if (m_levelParts.ContainsKey(randomIndex) == false)
@@ -270,21 +270,21 @@ namespace CannonRun
         /// </summary>
         private int GetRandomLevelPartIndex()
         {
-            int index = 0;
+            int maxDifficulty = 0;
             int juiceLevel = (int)Singleton<Game>.Instance.Player.PersistentData.JuiceLevel;
             for (int i = 0; i < DIFFICULTY_LEVELS; i++)
             {
                 if (m_currentPos.y >= HeightLevels[i] || juiceLevel >= JuiceLevels[i])
                 {
-                    index = i + 1;
+                    maxDifficulty = i + 1;
                 }
             }
             // If difficulty 0 has fewer than four prefabs it cannot fill all active slots alone,
             // so difficulty 1 is allowed too.
-            if (index == 0 && m_levelPartsDifficultyList[0].Count < 4)
-                index++;
+            if (maxDifficulty == 0 && m_levelPartsDifficultyList[0].Count < ACTIVE_LEVEL_PARTS)
+                maxDifficulty++;
 
-            var randDifficulty = UnityEngine.Random.Range(0, index+1);
+            var randDifficulty = UnityEngine.Random.Range(0, maxDifficulty+1);
             // Clamped so a ceiling past the last bucket uses the hardest difficulty.
             if (randDifficulty >= m_levelPartsDifficultyList.Length)
                 randDifficulty = m_levelPartsDifficultyList.Length - 1;
@@ -311,7 +311,7 @@ namespace CannonRun
             if (!Singleton<Game>.Instance.IsPlaying()) return;
 
             var player = Singleton<Game>.Instance.Player;
-            int indexToRemove = 0;
+            int currentPartIndex = 0;
             for (int i = 0; i < m_activeLevelParts.Count; i++)
             {
                 var levelPart = m_levelParts[m_activeLevelParts[i]];
@@ -323,7 +323,7 @@ namespace CannonRun
                 if (levelPart.transform.position.y + levelPart.SizeY < player.transform.position.y) continue;
 
                 CurrentLevelPart = levelPart;
-                indexToRemove = i;
+                currentPartIndex = i;
                 break;
             }
 
@@ -337,7 +337,7 @@ namespace CannonRun
             
             // Parts are recycled only once the player is on the fourth active part or higher, so
             // the two below stay in place.
-            if (indexToRemove <= 2d) return;
+            if (currentPartIndex <= 2) return;
             RemoveOldLevelPart();
             AddActiveLevelPart();
         }
