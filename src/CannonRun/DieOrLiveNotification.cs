@@ -207,8 +207,7 @@ namespace CannonRun
             }
             else
             {
-                var height = _currentHeight;
-                MetersToRecord.text = string.Format( ScriptLocalization.Get( NEW_RECORD_TEXT ), height );
+                MetersToRecord.text = string.Format( ScriptLocalization.Get( NEW_RECORD_TEXT ), _currentHeight );
             }
 
 			GiveUpText.text = string.Format( ScriptLocalization.Get(  GIVE_UP_TEXT ) );

@@ -414,22 +414,22 @@ namespace CannonRun
             {
                 var currentData = player.JuiceDataList[player.PersistentData.JuiceLevel];
                 
-                float juiceLeft = player.PersistentData.Juice;
+                float juiceTotal = player.PersistentData.Juice;
                 
                 // Juice total at which this tier starts; the fill is the share of ValueNeeded
                 // reached beyond it.
                 float juiceAreRequiredBeforeTier = currentData.AccumulatedValue - currentData.ValueNeeded;
                 
-                if (juiceAreRequiredBeforeTier > juiceLeft)
+                if (juiceAreRequiredBeforeTier > juiceTotal)
                 {
                     if (Debug.isDebugBuild)
                         throw new ApplicationException("this should never happen!");
                     
                     // A total below the tier start is clamped up, giving fill 0.
-                    player.PersistentData.Juice = juiceLeft = juiceAreRequiredBeforeTier;
+                    player.PersistentData.Juice = juiceTotal = juiceAreRequiredBeforeTier;
                 }
 
-                return (juiceLeft - juiceAreRequiredBeforeTier) / currentData.ValueNeeded;
+                return (juiceTotal - juiceAreRequiredBeforeTier) / currentData.ValueNeeded;
             }
 
             // Past the last tier the meter reads full.
@@ -473,7 +473,7 @@ namespace CannonRun
             
             var materialInfo = UnoShaderHelper.materialsList[0].animate[0];
 
-            var uvOffset = _value * -0.5F;
+            var uvOffset = _value * MAX_UV_OFFSET;
             materialInfo.UVOffset.y = uvOffset >= 0F ? MIN_UV_OFFSET : uvOffset;
 
             // Bubbles stop below 15% fill; above it their lifetime grows with fill, e.g. 0.5 gives

@@ -67,7 +67,7 @@ namespace GarneRa.utility
         public static T InstantiateFromResource<T>(string _path, Transform _parent, string _name) where T : Component
         {
             var prefab = Resources.Load<GameObject>(_path);
-            var instance = (GameObject)Object.Instantiate(prefab, _parent, false);
+            var instance = Object.Instantiate(prefab, _parent, false);
             instance.name = _name;
             return instance.GetComponent<T>();
         }

@@ -37,7 +37,7 @@ namespace TorvaTec.UI
 		/// <summary>
 		/// Obscured so the once-only flag is harder to alter in memory.
 		/// </summary>
-		private ObscuredBool m_dailyReward = false;
+		private ObscuredBool m_dailyRewardChecked = false;
 
 		public void UpdatePanel()
 		{
@@ -96,9 +96,9 @@ namespace TorvaTec.UI
 		/// </summary>
 		private bool CheckForDailyRewardNotification()
 		{
-			if(m_dailyReward) return false;
+			if(m_dailyRewardChecked) return false;
 
-			m_dailyReward = true;
+			m_dailyRewardChecked = true;
 
 			Player player = Game.Instance.Player;
 			
